@@ -1,0 +1,7 @@
+namespace SmartCampus
+{
+    public partial class Login 
+    {
+        SmartCampusModel.Config _accounts = null;
+    }
+}
