@@ -12,6 +12,10 @@ namespace SmartCampusModel
         public string group_id { get; set; }
         public string group_name { get; set; }
         public int isclass { get; set; }
+        /// <summary>
+        /// 1：班级 0：教师组（教师分组接口的写法）
+        /// </summary>
+        public int isClass { get; set; }
 
         public TeamModel()
         {

@@ -80,7 +80,8 @@ namespace SmartCampusNimSDK
         /// <returns></returns>
         public static string GetHttpUrl()
         {
-            return HttpUrl;
+            JToken node = GetConfigRoot()?.SelectToken("HttpUrl");
+            return node == null ? HttpUrl : node.ToString();
         }
 
 
