@@ -1,0 +1,279 @@
+// Stand-in for the campus REST server that SmartCampus talks to (the real one cannot be had here).
+// A small working replacement: its state lives in memory, seeded from data.json beside it; it checks
+// passwords, captchas and tokens, and what one call changes the next call sees. Every reply is
+// HTTP 200 with a JSON object whose status is 1 on success.
+// Run: dotnet run --project stubs/CampusServer   (http://127.0.0.1:5080; --urls changes it)
+using System.Collections.Concurrent;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+public partial class Program
+{
+    public static void Main(string[] args)
+    {
+        Build(args).Run();
+    }
+
+    /// <summary>Builds the server; the tests start it in-process on a free loopback port.</summary>
+    public static WebApplication Build(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+        if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+            builder.WebHost.UseUrls("http://127.0.0.1:5080");
+        var app = builder.Build();
+        var store = new Store(Path.Combine(AppContext.BaseDirectory, "data.json"));
+        app.Run(ctx => store.Handle(ctx));
+        return app;
+    }
+}
+
+/// <summary>The server's state and its endpoints.</summary>
+public class Store
+{
+    readonly JsonObject data;
+    readonly object gate = new object();
+    readonly Dictionary<string, JsonObject> tokens = new Dictionary<string, JsonObject>();
+    readonly Dictionary<string, string> captchas = new Dictionary<string, string>();
+    /// <summary>Uploaded bytes by guid (avatars, disk files, pending uploads).</summary>
+    readonly ConcurrentDictionary<string, (string name, byte[] bytes)> blobs = new ConcurrentDictionary<string, (string, byte[])>();
+    /// <summary>The last captcha issued to each phone number: the stand-in of the text message.</summary>
+    public static ConcurrentDictionary<string, string> SentCaptchas = new ConcurrentDictionary<string, string>();
+    int nextId = 1000;
+
+    public Store(string path)
+    {
+        data = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+        foreach (var f in Arr("files"))
+        {
+            var bytes = Encoding.UTF8.GetBytes((string)f["text"] ?? "");
+            f.AsObject().Remove("text");
+            blobs[(string)f["guid"]] = ((string)f["fileName"], bytes);
+            f["fileSize"] = bytes.Length / 1024.0;
+        }
+    }
+
+    JsonArray Arr(string name) => data[name].AsArray();
+    static string S(JsonNode n) => n == null ? "" : n.GetValueKind() == JsonValueKind.String ? (string)n : n.ToJsonString();
+    static JsonObject Find(JsonArray a, string key, string value) => a.FirstOrDefault(x => S(x[key]) == value)?.AsObject();
+
+    static JsonObject Ok(JsonNode d) => new JsonObject { ["status"] = 1, ["message"] = "", ["data"] = d };
+    static JsonObject Fail(string message) => new JsonObject { ["status"] = 0, ["message"] = message, ["data"] = null };
+    static JsonArray List(IEnumerable<JsonNode> items) => new JsonArray(items.ToArray());
+
+    public async Task Handle(HttpContext ctx)
+    {
+        var req = ctx.Request;
+        var args = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        foreach (var q in req.Query) args[q.Key] = q.Value.ToString();
+        (string name, byte[] bytes) upload = (null, null);
+        if (req.HasFormContentType && req.ContentType.StartsWith("multipart/"))
+        {
+            var form = await req.ReadFormAsync();
+            var file = form.Files.FirstOrDefault();
+            if (file != null)
+            {
+                using var ms = new MemoryStream();
+                await file.CopyToAsync(ms);
+                upload = (Path.GetFileName(file.FileName), ms.ToArray());
+            }
+        }
+        else
+        {
+            string body = await new StreamReader(req.Body, Encoding.UTF8).ReadToEndAsync();
+            if (body.TrimStart().StartsWith("{"))
+            {
+                try { foreach (var p in JsonNode.Parse(body).AsObject()) args[p.Key] = S(p.Value); } catch (JsonException) { }
+            }
+            else
+            {
+                // form bodies are sent as typed, not URL-encoded: decode loosely
+                foreach (var pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int i = pair.IndexOf('=');
+                    string v = i < 0 ? "" : pair.Substring(i + 1);
+                    try { v = Uri.UnescapeDataString(v); } catch (UriFormatException) { }
+                    args[i < 0 ? pair : pair.Substring(0, i)] = v;
+                }
+            }
+        }
+        string path = req.Path.Value;
+        string origin = req.Scheme + "://" + req.Host;
+
+        if (path.StartsWith("/upload/") || path == "/Filedown/YunFileDown" || path == "/OfficDown/GetFile")
+        {
+            string guid = path.StartsWith("/upload/") ? path.Split('/')[2] : args.GetValueOrDefault("guid", "");
+            if (!blobs.TryGetValue(guid, out var blob)) { ctx.Response.StatusCode = 404; return; }
+            ctx.Response.ContentType = "application/octet-stream";
+            await ctx.Response.Body.WriteAsync(blob.bytes);
+            return;
+        }
+
+        JsonNode reply;
+        lock (gate)
+        {
+            reply = Route(path, args, req, origin, upload);
+        }
+        ctx.Response.ContentType = "application/json; charset=utf-8";
+        await ctx.Response.WriteAsync(reply.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+    }
+
+    JsonNode Route(string path, Dictionary<string, string> a, HttpRequest req, string origin, (string name, byte[] bytes) upload)
+    {
+        string Arg(string k) => a.GetValueOrDefault(k, "");
+        switch (path)
+        {
+            case "/api/Common/GetListSchoolPrivate":
+                var school = data["school"].DeepClone();
+                school["apiUrl"] = origin;
+                return Ok(new JsonArray(school));
+            case "/api/Common/AppVersion":
+                return Ok(data["appVersion"].DeepClone());
+            case "/api/Account/ChangePhoneCaptcha":
+                if (Find(Arr("users"), "phone", Arg("mobile")) == null) return Fail("手机号未注册");
+                captchas[Arg("mobile")] = SentCaptchas[Arg("mobile")] = Random.Shared.Next(100000, 1000000).ToString();
+                return Ok("");
+            case "/api/Account/ReSetpass":
+                {
+                    if (!captchas.TryGetValue(Arg("mobile"), out var c) || c != Arg("captcha")) return Fail("验证码不正确");
+                    if (Arg("pass") == "Empty") return Ok("");
+                    Find(Arr("users"), "phone", Arg("mobile"))["password"] = Arg("pass");
+                    captchas.Remove(Arg("mobile"));
+                    return Ok("");
+                }
+            case "/Token":
+                {
+                    var u = Find(Arr("users"), "phone", Arg("username"));
+                    if (Arg("grant_type") != "password" || u == null || S(u["password"]) != Arg("password"))
+                        return new JsonObject { ["error"] = "用户名或密码错误" };
+                    string token = Guid.NewGuid().ToString("N");
+                    tokens[token] = u;
+                    return new JsonObject { ["access_token"] = token, ["token_type"] = "bearer", ["expires_in"] = 86400 };
+                }
+        }
+
+        // uploads posted by the program's WebClient carry no token: the user id is in the query
+        bool webClientUpload = path == "/api/CloudPan/PanUploadFiles" || path == "/api/CloudPan/ClassPanUploadFiles" || path == "/api/CloudPan/SchoolPanUploadFiles";
+        JsonObject user = null;
+        string auth = req.Headers.Authorization.ToString();
+        string tok = auth.StartsWith("Bearer ") ? auth.Substring(7) : Arg("Token");
+        if (!tokens.TryGetValue(tok, out user) && webClientUpload)
+            user = Find(Arr("users"), "id", Arg("userid"));
+        if (user == null) return Fail("未登录或令牌无效");
+        string uid = S(user["id"]);
+        var mine = user["teachClass"].AsArray().Select(c => S(c)).ToList();
+
+        switch (path)
+        {
+            case "/api/Account/CurrentInfo":
+                {
+                    var d = new JsonObject();
+                    foreach (var k in new[] { "id", "name", "sex", "birthday", "address", "image" }) d[k] = user[k].DeepClone();
+                    d["mobile"] = S(user["phone"]);
+                    d["teachClass"] = List(mine.Select(c => (JsonNode)new JsonObject { ["classId"] = int.Parse(c), ["schoolId"] = data["school"]["id"].DeepClone(), ["className"] = S(Find(Arr("classes"), "classId", c)["className"]) }));
+                    d["studentClass"] = new JsonArray();
+                    d["studentMyClass"] = new JsonArray();
+                    return Ok(d);
+                }
+            case "/api/Account/CurrentSchoolRole":
+                return Ok(new JsonArray(new JsonObject { ["school_id"] = data["school"]["id"].DeepClone(), ["school_name"] = data["school"]["school_name"].DeepClone(), ["usertype"] = new JsonArray("teacher") }));
+            case "/api/Account/ZXEditUserInfo":
+                if (Arg("user_id") != uid) return Fail("只能修改自己的资料");
+                foreach (var k in new[] { "name", "address" }) if (a.ContainsKey(k)) user[k] = Arg(k);
+                if (int.TryParse(Arg("sex"), out int sex)) user["sex"] = sex;
+                if (a.ContainsKey("face")) user["image"] = Arg("face");
+                return Ok("");
+            case "/api/Account/ZXChangePassword":
+                if (S(user["password"]) != Arg("oldPassword")) return Fail("原密码不正确");
+                if (Arg("newPassword") == "" || Arg("newPassword") != Arg("confirmPassword")) return Fail("两次密码不一致");
+                user["password"] = Arg("newPassword");
+                return Ok("");
+            case "/api/Common/UploadFile":
+                {
+                    if (upload.bytes == null) return Fail("没有文件");
+                    string guid = Guid.NewGuid().ToString("N");
+                    blobs[guid] = upload;
+                    return Ok(new JsonArray(origin + "/upload/" + guid + "/" + Uri.EscapeDataString(upload.name)));
+                }
+            case "/api/School/ClassRoomList":
+                return Ok(List(Arr("classes").Select(c => { var x = c.DeepClone(); x["schoolId"] = data["school"]["id"].DeepClone(); x["state"] = 1; return x; })));
+            case "/api/School/ShoolGroupClass":
+                return Ok(List(Arr("groups").Select(g => (JsonNode)new JsonObject { ["school_id"] = data["school"]["id"].DeepClone(), ["school_name"] = data["school"]["school_name"].DeepClone(), ["group_id"] = g["group_id"].DeepClone(), ["group_name"] = g["group_name"].DeepClone(), ["isClass"] = g["isClass"].DeepClone() })));
+            case "/api/School/GroupTeacherList":
+                {
+                    var g = Find(Arr("groups"), "group_id", Arg("GroupId"));
+                    if (g == null) return Fail("分组不存在");
+                    return Ok(List((g["teachers"]?.AsArray() ?? new JsonArray()).Select(t => Find(Arr("users"), "id", S(t))).Select(t => (JsonNode)new JsonObject { ["face"] = S(t["image"]), ["user_id"] = S(t["id"]), ["school_id"] = data["school"]["id"].DeepClone(), ["teacher_id"] = int.Parse(S(t["id"])), ["name"] = S(t["name"]), ["teacher_mobile"] = S(t["phone"]) })));
+                }
+            case "/api/School/ClassRoomMembers":
+                if (!mine.Contains(Arg("classId"))) return Fail("没有权限获取该班级信息");
+                return Ok(List(Arr("students").Where(s => S(s["classId"]) == Arg("classId")).Select(s => (JsonNode)new JsonObject { ["id"] = S(s["id"]), ["name"] = S(s["name"]), ["headImage"] = "", ["studentNo"] = S(s["studentNo"]), ["type"] = 2 })));
+            case "/api/School/ClassParentList":
+                if (!mine.Contains(Arg("ClassId"))) return Fail("没有权限获取该班级信息");
+                return Ok(List(Arr("students").Where(s => S(s["classId"]) == Arg("ClassId")).Select(s => { var p = s["parent"].DeepClone(); p["face"] = ""; p["student_id"] = int.Parse(S(s["id"])); return p; })));
+            case "/api/School/GetCusGroupLevelJson":
+                return Ok(List(Arr("customGroups").Where(g => S(g["usertype"]) == Arg("usertype")).Select(g => (JsonNode)new JsonObject { ["schoolId"] = data["school"]["id"].DeepClone(), ["typeId"] = g["usertype"].DeepClone(), ["groupId"] = g["groupId"].DeepClone(), ["groupName"] = g["groupName"].DeepClone(), ["childs"] = new JsonArray() })));
+            case "/api/School/GetCusGroupMember":
+                {
+                    var g = Find(Arr("customGroups"), "groupId", Arg("GroupId"));
+                    if (g == null) return Fail("分组不存在");
+                    int n = 0;
+                    return Ok(List(g["members"].AsArray().Select(m => (JsonNode)new JsonObject { ["id"] = ++n, ["cusGroupId"] = g["groupId"].DeepClone(), ["userId"] = S(m), ["name"] = NameOf(S(m)), ["face"] = "" })));
+                }
+            case "/api/OpenCourse/GetMyElectiveStudent":
+                return Ok(List(Arr("courses").Where(c => S(c["teacher"]) == uid).Select(c => (JsonNode)new JsonObject { ["id"] = c["id"].DeepClone(), ["subject_name"] = c["subject_name"].DeepClone(), ["roomName"] = c["roomName"].DeepClone(), ["studentCount"] = c["students"].AsArray().Count })));
+            case "/api/OpenCourse/GetMyStudentCourseResult":
+                {
+                    var c = Find(Arr("courses"), "id", Arg("courseid"));
+                    if (c == null) return Fail("课程不存在");
+                    var list = List(c["students"].AsArray().Select(id => Find(Arr("students"), "id", S(id))).Select(s => (JsonNode)new JsonObject
+                    {
+                        ["studentName"] = S(s["name"]), ["studentUserId"] = S(s["id"]), ["studentId"] = int.Parse(S(s["id"])), ["classId"] = s["classId"].DeepClone(),
+                        ["class_name"] = S(Find(Arr("classes"), "classId", S(s["classId"]))["className"]),
+                        ["parentName"] = S(s["parent"]["name"]), ["parentUserId"] = S(s["parent"]["user_id"]), ["parentMobile"] = S(s["parent"]["parent_mobile"])
+                    }));
+                    return Ok(new JsonObject { ["studentList"] = list, ["pageCount"] = 1, ["pageIndex"] = 1, ["pageSize"] = list.Count });
+                }
+            case "/api/Task/GetListPageTask":
+                {
+                    var all = Arr("tasks").Where(t => S(t["owner"]) == uid && S(t["status"]) == Arg("status")).ToList();
+                    int size = int.TryParse(Arg("pageSize"), out int ps) && ps > 0 ? ps : 10;
+                    int index = int.TryParse(Arg("pageIndex"), out int pi) && pi > 0 ? pi : 1;
+                    var page = all.Skip((index - 1) * size).Take(size).Select(t => (JsonNode)new JsonObject
+                    {
+                        ["taskName"] = S(t["taskName"]),
+                        ["remindBody"] = new JsonObject { ["NoticeType"] = S(t["NoticeType"]), ["ApprovalId"] = t["ApprovalId"].DeepClone() }.ToJsonString()
+                    });
+                    return Ok(new JsonObject { ["pageCount"] = (all.Count + size - 1) / size, ["recordCount"] = all.Count, ["dataList"] = List(page) });
+                }
+            case "/api/Common/GetUserMenuList":
+                return Ok(Arr("menus").DeepClone());
+            case "/api/Offic/ReadOfficial":
+            case "/api/Offic/AgreeOfficial":
+            case "/api/Offic/RefuseOfficial":
+            case "/api/CloudForm/SettingShow":
+            case "/api/Offic/GetModel":
+            case "/api/Examine/GetExamine":
+            case "/api/Student/GetAStudent":
+            case "/api/Account/ScanLoginCode":
+            case "/api/Common/UploadFileText":
+                return Ok(null);
+        }
+        return Disk(path, a, uid, mine, upload, origin) ?? Fail("没有这个接口: " + path);
+    }
+
+    string NameOf(string id)
+    {
+        var u = Find(Arr("users"), "id", id);
+        if (u != null) return S(u["name"]);
+        var s = Find(Arr("students"), "id", id);
+        if (s != null) return S(s["name"]);
+        var p = Arr("students").FirstOrDefault(x => S(x["parent"]["user_id"]) == id);
+        return p == null ? id : S(p["parent"]["name"]);
+    }
+
+    JsonNode Disk(string path, Dictionary<string, string> a, string uid, List<string> mine, (string name, byte[] bytes) upload, string origin)
+    {
+        return null;
+    }
+}
