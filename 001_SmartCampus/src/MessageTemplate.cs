@@ -1753,10 +1753,10 @@ namespace SmartCampus
                                 CustomMessageDate date = new CustomMessageDate();
                                 date.FileName = "对方已成功接收了你发送的文件 [" + infos.name + "." + infos.ext + " ]。";
                                 FileCustomMessage msg = new FileCustomMessage();
-                                msg.MessageType = NIMMessageType.Custom;
+                                msg.MessageType = NIMMessageType.kNIMMessageTypeCustom;
                                 msg.ReceiverID = chat.send_userid;
                                 msg.MultiSync = false;
-                                msg.SessionType = NIM.Session.NIMSessionType.P2P;
+                                msg.SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P;
                                 msg.CustomContent.Type = UserDefinition.TYPE_DownLoad;
                                 msg.CustomContent.Data = date;
                                 TalkAPI.SendMessage(msg, null);
@@ -2628,7 +2628,7 @@ namespace SmartCampus
         {
             try
             {
-                NIMSessionType nimses = NIMSessionType.P2P;//接受者的类型
+                NIMSessionType nimses = NIMSessionType.kNIMSessionTypeP2P;//接受者的类型
                 StackPanel spnl = null;
                 Border border = sender as Border;
                 if (border.Name == "QueryMsg")
@@ -2637,7 +2637,7 @@ namespace SmartCampus
                     // team session. Otherwise it is queried as one-to-one.
                     if (border.Tag.ToString().Length != UserLogin.nameid.Length)//判断是否为id
                     {
-                        nimses = NIMSessionType.Team;
+                        nimses = NIMSessionType.kNIMSessionTypeTeam;
                     }
                     // The link's Border sits in its separator panel. That panel's parent is the
                     // list that gets rebuilt.

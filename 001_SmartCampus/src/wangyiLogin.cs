@@ -99,7 +99,7 @@ namespace SmartCampus
                    {
                        if (result.LoginStep == NIMLoginStep.kNIMLoginStepLogin)
                        {
-                           if (result.Code == NIMResCode.kNIMResSuccess)  //连接成功
+                           if (result.Code == ResponseCode.kNIMResSuccess)  //连接成功
                            {
                                App.FirstLogin.SaveLoginAccount();
 
