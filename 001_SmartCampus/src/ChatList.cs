@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using SmartCampusModel;
 using SmartCampusTool;
 using SmartCampusCommon;
-using SmartCampusNim;
 
 
 

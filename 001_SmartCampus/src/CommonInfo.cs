@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NIM;
-using NOTIFY;
 using Microsoft.Win32;
 using System.Windows.Forms;
 using System.IO;

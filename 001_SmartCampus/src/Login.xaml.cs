@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
 using NIM;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

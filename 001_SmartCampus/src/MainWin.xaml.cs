@@ -33,7 +33,7 @@ namespace SmartCampus
         private static readonly string[] NoticeSessionIds = { "1", "2", "3", "4", "5", "6", "7" };
         private static readonly string[] NoticeInfoTypes = { "3", "4", "5", "6", "7" };
 
-        private readonly InvokeActionWrapper _actionWrapper;
+        private readonly InvokeActionWrapper _actionWrapper = new InvokeActionWrapper();
         private MyYunPan myyun;
         private SchoolYunPan schoolyun;
         private const int WM_SYSCOMMAND = 0x112;
@@ -1426,7 +1426,7 @@ namespace SmartCampus
             }
         }
 
-        private void AppendToOpenChat(NIM.NIMIMMessage content, string sid, StackPanel spnl)
+        internal void AppendToOpenChat(NIM.NIMIMMessage content, string sid, StackPanel spnl)
         {
             bool fromSelf = sid == UserLogin.nameid;
             Chat record = new Chat();

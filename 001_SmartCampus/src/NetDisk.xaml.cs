@@ -1,5 +1,3 @@
-using CaptureImageTool;
-using Helper;
 using Newtonsoft.Json;
 using SmartCampusBLL;
 using SmartCampusCommon;

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Nim;
 using Newtonsoft.Json;
-using SmartCampus.Util;
 
 namespace SmartCampus
 {

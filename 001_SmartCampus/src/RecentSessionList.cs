@@ -15,14 +15,13 @@ using SmartCampusTool;
 using NIM.User;
 using System.Windows.Input;
 using SmartCampusModel;
-using SmartCampusModel.Response;
 using System.Threading;
 
 namespace SmartCampus
 {
     class RecentSessionList
     {
-        private readonly InvokeActionWrapper _actionWrapper;
+        private readonly InvokeActionWrapper _actionWrapper = new InvokeActionWrapper();
         readonly TreeView _sessionListBox = null;
         readonly List<Chat> _sessionsCollection = new List<Chat>();
         private int _pinnedSessionsCount = 0;

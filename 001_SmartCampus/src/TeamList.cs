@@ -14,7 +14,6 @@ using NIM;
 using System.Windows.Documents;
 using System.Collections.Concurrent;
 using SmartCampusModel;
-using SmartCampus.Tool;
 using NimUtility;
 using SmartCampusCommon;
 using Newtonsoft.Json;
@@ -30,7 +29,7 @@ namespace SmartCampus
         /// Holds the members of the team opened most recently; _memberCollection is cleared each
         /// time a team is opened.
         /// </summary>
-        private readonly InvokeActionWrapper _actionWrapper;
+        private readonly InvokeActionWrapper _actionWrapper = new InvokeActionWrapper();
         TreeView _teamListView = null;
         private string _teamId;
         /// <summary>

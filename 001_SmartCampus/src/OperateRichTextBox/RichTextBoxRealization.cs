@@ -5,7 +5,6 @@ using ThoughtWorks.QRCode;
 using System.Windows.Documents;
 using System.Windows;
 using System.Drawing;
-using SmartCampus.VOClass;
 using System.Windows.Controls;
 using System.Collections;
 using System.Windows.Media;
