@@ -405,7 +405,7 @@ namespace SmartCampus
                 // Looks for an existing recent-session row whose Tag matches this contact's Tag.
                 foreach (TreeViewItem treeItem in UserDefinition.MainWindow.recentSessionList.Items)
                 {
-                    if (treeItem.Tag == tvi.Tag)
+                    if (Equals(treeItem.Tag, tvi.Tag))
                     {
                         isc = true;
                     }

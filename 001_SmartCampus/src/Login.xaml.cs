@@ -613,6 +613,10 @@ namespace SmartCampus
             if (_getcodetime == 0)
             {
                 CodeTime.Stop();
+                CodeTime.Tick -= dispatcherTimer_Tick;
+                btnGetCode.Content = " 验证码";
+                _getcodetime = 60;
+                return;
             }
             _getcodetime--;
         }

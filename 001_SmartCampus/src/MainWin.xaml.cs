@@ -465,10 +465,10 @@ namespace SmartCampus
                                 UserLogin.expersion = null;
                                 continue;
                             }
-                            int index = i;
+                            int index = i, type = groupType;
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                ChatList.DefinedGroupLstInit(this, degroup.data[index], studenlist, index);
+                                ChatList.DefinedGroupLstInit(this, degroup.data[index], studenlist, type);
                             }));
                         }
                     }
@@ -1088,7 +1088,7 @@ namespace SmartCampus
                     string fromuserid = e.Info.Id;
                     Chat chatlist = new Chat();
                     chatlist.session_type = e.Info.SessionType.ToString();
-                    if (chatlist.session_type == "kNIMSessionTypePSP")
+                    if (chatlist.session_type == "kNIMSessionTypeP2P")
                     {
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
@@ -1927,24 +1927,24 @@ namespace SmartCampus
 
             BarckgroundworkerPar = new BackgroundWorker();
             BarckgroundworkerPar.DoWork += (o, ea) => AddContactParent();
-            BarckgroundworkerBtn.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            BarckgroundworkerPar.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
             BarckgroundworkerPar.WorkerReportsProgress = true;
             BarckgroundworkerPar.RunWorkerAsync();
 
             BarckgroundworkerStu = new BackgroundWorker();
             BarckgroundworkerStu.DoWork += (o, ea) => AddContactStu();
-            BarckgroundworkerBtn.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            BarckgroundworkerStu.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
             BarckgroundworkerStu.WorkerReportsProgress = true;
             BarckgroundworkerStu.RunWorkerAsync();
 
             BackgroundWorker definedGroupWorker = new BackgroundWorker();
             definedGroupWorker.DoWork += (o, ea) => AddDedfinedGroup();
-            BarckgroundworkerBtn.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            definedGroupWorker.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
             definedGroupWorker.RunWorkerAsync();
 
             BackgroundWorker goClassWorker = new BackgroundWorker();
             goClassWorker.DoWork += (o, ea) => AddGoClassStu();
-            BarckgroundworkerBtn.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            goClassWorker.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
             goClassWorker.RunWorkerAsync();
 
             foreach (TabItem tab in yunlist.Items)
@@ -2217,7 +2217,7 @@ namespace SmartCampus
                         continue;
                     if (row[2].ToString() != UserLogin.nameid)
                     {
-                        if (string.IsNullOrEmpty(row[2].ToString()))
+                        if (string.IsNullOrEmpty(row[3].ToString()))
                         {
                             string[] userInfo = CommonInfo.lookUserInfo(row[2].ToString());
                             if (userInfo == null || userInfo[0] == null)

@@ -239,6 +239,7 @@ namespace SmartCampus
                 RotateTransform rtSave = cloneTransform.Children[2] as RotateTransform;
                 //获取当前旋转的度数并增加90度 
                 rtSave.Angle += 90;
+                img.RenderTransform = cloneTransform;
             }
         }
 

@@ -28,16 +28,16 @@ namespace SmartCampus.CustomControl
         /// should use these fields rather than names built from them.
         /// </summary>
         public static readonly DependencyProperty UserNameProperty = DependencyProperty.Register(
-             "FriendName", typeof(string), typeof(ChatItem), new PropertyMetadata());
+             "FriendName", typeof(string), typeof(FriendList), new PropertyMetadata());
 
         public static readonly DependencyProperty UserIDProperty =
-       DependencyProperty.Register("UserId", typeof(string), typeof(ChatItem), new PropertyMetadata());
+       DependencyProperty.Register("UserId", typeof(string), typeof(FriendList), new PropertyMetadata());
 
         public static readonly DependencyProperty UserInfoProperty =
-       DependencyProperty.Register("ClassName", typeof(string), typeof(ChatItem), new PropertyMetadata());
+       DependencyProperty.Register("ClassName", typeof(string), typeof(FriendList), new PropertyMetadata());
 
         public static readonly DependencyProperty UserTimeProperty =
-       DependencyProperty.Register("StudentNo", typeof(string), typeof(ChatItem), new PropertyMetadata());
+       DependencyProperty.Register("StudentNo", typeof(string), typeof(FriendList), new PropertyMetadata());
         public System.Windows.Media.ImageSource UserHead
         {
             get { return (System.Windows.Media.ImageSource)GetValue(ImageSourceProperty); }
