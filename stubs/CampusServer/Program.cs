@@ -39,17 +39,26 @@ public class Store
     readonly ConcurrentDictionary<string, (string name, byte[] bytes)> blobs = new ConcurrentDictionary<string, (string, byte[])>();
     /// <summary>The last captcha issued to each phone number: the stand-in of the text message.</summary>
     public static ConcurrentDictionary<string, string> SentCaptchas = new ConcurrentDictionary<string, string>();
+    /// <summary>Uploaded guids not yet put into a folder by a confirm call.</summary>
+    readonly HashSet<string> pending = new HashSet<string>();
     int nextId = 1000;
 
     public Store(string path)
     {
         data = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+        foreach (var f in Arr("folders"))
+            f["createTime"] = "2026-01-01T08:00:00";
         foreach (var f in Arr("files"))
         {
             var bytes = Encoding.UTF8.GetBytes((string)f["text"] ?? "");
             f.AsObject().Remove("text");
             blobs[(string)f["guid"]] = ((string)f["fileName"], bytes);
             f["fileSize"] = bytes.Length / 1024.0;
+            f["createTime"] = "2026-01-01T08:00:00";
+            f["fileType"] = 0;
+            f["state"] = 0;
+            f["ownnerName"] = NameOf((string)f["ownnerId"]);
+            f["ossUrl"] = "/Filedown/YunFileDown?guid=" + (string)f["guid"];
         }
     }
 
@@ -272,8 +281,210 @@ public class Store
         return p == null ? id : S(p["parent"]["name"]);
     }
 
+    /// <summary>Cloud disk: 1 personal (owner = user), 2 class (owner class), 3 school. Sizes are in KB.</summary>
     JsonNode Disk(string path, Dictionary<string, string> a, string uid, List<string> mine, (string name, byte[] bytes) upload, string origin)
     {
+        string Arg(string k) => a.GetValueOrDefault(k, "");
+        string now = DateTime.Now.ToString("s");
+        bool Mine(JsonNode x) => S(x["ownnerType"]) == "1" ? S(x["ownnerId"]) == uid : S(x["ownnerType"]) == "2" ? mine.Contains(S(x["ownnerClass"])) : true;
+        IEnumerable<JsonNode> Folders(int kind, string cls) => Arr("folders").Where(f => S(f["ownnerType"]) == kind.ToString() && Mine(f) && (kind != 2 || S(f["ownnerClass"]) == cls));
+        IEnumerable<JsonNode> Files(int kind, string cls, bool binned = false) => Arr("files").Where(f => S(f["ownnerType"]) == kind.ToString() && Mine(f) && (kind != 2 || S(f["ownnerClass"]) == cls) && (S(f["state"]) == "1") == binned);
+        string Cls() => Arg("classId") is var c && c != "" && c != "0" ? c : mine.FirstOrDefault() ?? "0";
+        JsonObject Tree(JsonNode f) => new JsonObject
+        {
+            ["id"] = f["id"].DeepClone(), ["pid"] = f["pid"].DeepClone(), ["folderName"] = S(f["folderName"]), ["createTime"] = S(f["createTime"]),
+            ["ownnerId"] = S(f["ownnerId"]), ["ownnerType"] = f["ownnerType"].DeepClone(), ["ownnerClass"] = S(f["ownnerClass"]), ["state"] = 0,
+            ["childFolders"] = List(Arr("folders").Where(c => S(c["pid"]) == S(f["id"])).Select(c => (JsonNode)Tree(c))),
+        };
+        JsonObject Search(int kind, string cls)
+        {
+            var folders = Folders(kind, cls);
+            var files = Files(kind, cls);
+            if (Arg("search") == "99")
+            {
+                folders = folders.Where(f => S(f["folderName"]).Contains(Arg("keyword")));
+                files = files.Where(f => S(f["fileName"]).Contains(Arg("keyword")));
+            }
+            var d = new JsonObject
+            {
+                ["keyword"] = Arg("keyword"), ["pid"] = Arg("folderId"),
+                ["files"] = List(files.Select(f => f.DeepClone())), ["folders"] = List(folders.Select(f => (JsonNode)Tree(f))),
+            };
+            var reply = Ok(d);
+            if (d["files"].AsArray().Count == 0 && d["folders"].AsArray().Count == 0) reply["status"] = 0;
+            return reply;
+        }
+        JsonObject Pan(int kind, string cls)
+        {
+            var files = Files(kind, cls).ToList();
+            return new JsonObject
+            {
+                ["usedSize"] = files.Sum(f => (double)f["fileSize"]).ToString("F2"), ["totalSize"] = "1048576", ["fileCount"] = files.Count,
+                ["fileList"] = List(files.Select(f => (JsonNode)new JsonObject
+                {
+                    ["guid"] = S(f["guid"]), ["fileName"] = S(f["fileName"]), ["fileSize"] = ((double)f["fileSize"]).ToString("F2"), ["fileType"] = f["fileType"].DeepClone(),
+                    ["folderID"] = f["folderID"].DeepClone(), ["fileUrl"] = S(f["ossUrl"]), ["createTime"] = S(f["createTime"]), ["ownnerID"] = S(f["ownnerId"]),
+                    ["ownnerClass"] = int.Parse(S(f["ownnerClass"])), ["ownnerType"] = f["ownnerType"].DeepClone(),
+                })),
+                ["folderList"] = List(Folders(kind, cls).Select(f => (JsonNode)new JsonObject
+                {
+                    ["id"] = f["id"].DeepClone(), ["pid"] = f["pid"].DeepClone(), ["folderName"] = S(f["folderName"]), ["ownnerID"] = S(f["ownnerId"]),
+                    ["ownnerType"] = f["ownnerType"].DeepClone(), ["ownnerClass"] = int.Parse(S(f["ownnerClass"])), ["createTime"] = S(f["createTime"]),
+                })),
+                ["userId"] = uid, ["classId"] = int.Parse(cls), ["className"] = S(Find(Arr("classes"), "classId", cls)?["className"]),
+                ["schoolId"] = data["school"]["id"].DeepClone(), ["schoolName"] = S(data["school"]["school_name"]),
+            };
+        }
+        JsonObject NewFolder(int kind, string cls)
+        {
+            if (Arg("folderName").Trim() == "") return Fail("文件夹名称不能为空");
+            Arr("folders").Add(new JsonObject { ["id"] = ++nextId, ["pid"] = int.TryParse(Arg("pid"), out int pid) ? pid : 0, ["folderName"] = Arg("folderName"), ["ownnerType"] = kind, ["ownnerId"] = uid, ["ownnerClass"] = cls, ["createTime"] = now });
+            return Ok(nextId);
+        }
+        JsonObject Confirm(int kind, string cls, string guid)
+        {
+            if (!pending.Remove(guid)) return Fail("没有这个上传");
+            var blob = blobs[guid];
+            Arr("files").Add(new JsonObject
+            {
+                ["id"] = ++nextId, ["guid"] = guid, ["fileName"] = blob.name, ["fileSize"] = blob.bytes.Length / 1024.0, ["fileType"] = 0, ["createTime"] = now,
+                ["ossUrl"] = origin + "/Filedown/YunFileDown?guid=" + guid, ["ownnerId"] = uid, ["ownnerType"] = kind, ["ownnerClass"] = cls,
+                ["ownnerName"] = NameOf(uid), ["folderID"] = int.TryParse(Arg("folderId"), out int folder) ? folder : 0, ["state"] = 0,
+            });
+            return Ok(nextId);
+        }
+        JsonNode File(string key) => Arr("files").FirstOrDefault(f => (S(f["id"]) == key || S(f["guid"]) == key) && Mine(f));
+        JsonNode Folder(string id) => Arr("folders").FirstOrDefault(f => S(f["id"]) == id && Mine(f));
+        void MoveOrCopy(JsonNode file, string target, bool copy)
+        {
+            if (!copy) { file["folderID"] = int.Parse(target); return; }
+            var twin = file.DeepClone();
+            string guid = Guid.NewGuid().ToString("N");
+            blobs[guid] = blobs[S(file["guid"])];
+            twin["id"] = ++nextId;
+            twin["guid"] = guid;
+            twin["ossUrl"] = origin + "/Filedown/YunFileDown?guid=" + guid;
+            twin["folderID"] = int.Parse(target);
+            Arr("files").Add(twin);
+        }
+        void DeleteFolder(JsonNode folder, bool recycle)
+        {
+            foreach (var child in Arr("folders").Where(c => S(c["pid"]) == S(folder["id"])).ToList()) DeleteFolder(child, recycle);
+            foreach (var f in Arr("files").Where(f => S(f["folderID"]) == S(folder["id"]) && S(f["ownnerType"]) == S(folder["ownnerType"])).ToList()) DeleteFile(f, recycle);
+            Arr("folders").Remove(folder);
+        }
+        void DeleteFile(JsonNode file, bool recycle)
+        {
+            if (recycle) { file["state"] = 1; file["delTime"] = now; }
+            else Arr("files").Remove(file);
+        }
+        IEnumerable<string> Ids(string key) => Arg(key).Split(',', StringSplitOptions.RemoveEmptyEntries);
+
+        switch (path)
+        {
+            case "/api/YunPan/GetMyYunPan":
+            case "/api/YunPan/GetMyYunPanNew":
+                {
+                    var d = new JsonObject
+                    {
+                        ["personalPanTab"] = new JsonObject { ["name"] = "个人云盘", ["panType"] = 1, ["personPan"] = Pan(1, "0") },
+                        ["publicPanTab"] = new JsonObject { ["name"] = "班级云盘", ["panType"] = 2, ["classPanList"] = List(mine.Select(c => (JsonNode)Pan(2, c))) },
+                    };
+                    if (path.EndsWith("New")) d["schoolPanTab"] = new JsonObject { ["name"] = "学校云盘", ["panType"] = 3, ["schoolPan"] = Pan(3, "0") };
+                    return Ok(d);
+                }
+            case "/api/CloudPan/Personal":
+                return Search(1, "0");
+            case "/api/CloudPan/PublicInfo":
+                {
+                    if (!mine.Contains(Cls())) return Fail("没有权限获取该班级信息");
+                    var reply = Search(2, Cls());
+                    reply["data"] = new JsonObject
+                    {
+                        ["classes"] = List(mine.Select(c => (JsonNode)new JsonObject { ["classId"] = int.Parse(c), ["className"] = S(Find(Arr("classes"), "classId", c)["className"]) })),
+                        ["classPan"] = reply["data"].DeepClone(),
+                    };
+                    reply["status"] = 1;
+                    return reply;
+                }
+            case "/api/CloudPan/SchoolCloudPan":
+                return Search(3, "0");
+            case "/api/CloudPan/ProAddFolder":
+                return Arg("ownnerType") == "2" ? (mine.Contains(Arg("OwnnerClass")) ? NewFolder(2, Arg("OwnnerClass")) : Fail("没有权限")) : NewFolder(1, "0");
+            case "/api/CloudPan/AddSchoolFolder":
+                return NewFolder(3, "0");
+            case "/api/CloudPan/ProEditFolder":
+            case "/api/CloudPan/EditSchoolFolder":
+                {
+                    var folder = Folder(Arg("id"));
+                    if (folder == null) return Fail("文件夹不存在");
+                    if (Arg("folderName").Trim() == "") return Fail("文件夹名称不能为空");
+                    folder["folderName"] = Arg("folderName");
+                    return Ok("");
+                }
+            case "/api/CloudPan/ProDelete":
+            case "/api/CloudPan/SchoolFileDelete":
+                {
+                    var files = Ids("ids").Select(File).Where(f => f != null).ToList();
+                    if (files.Count == 0) return Fail("文件不存在");
+                    foreach (var f in files) DeleteFile(f, S(f["ownnerType"]) == "1");
+                    return Ok("");
+                }
+            case "/api/CloudPan/ProDeleteFolder":
+            case "/api/CloudPan/DeleteSchoolFolder":
+                {
+                    var folders = Ids("ids").Select(Folder).Where(f => f != null).ToList();
+                    if (folders.Count == 0) return Fail("文件夹不存在");
+                    foreach (var f in folders) DeleteFolder(f, S(f["ownnerType"]) == "1");
+                    return Ok("");
+                }
+            case "/api/CloudPan/MoveOrCopy":
+                {
+                    string target = Arg("ClassIds").Split(',').Last();
+                    if (!int.TryParse(target, out _)) return Fail("目标文件夹不正确");
+                    foreach (string id in Ids("FileIds"))
+                    {
+                        var file = File(id);
+                        if (file != null) MoveOrCopy(file, target, Arg("IsCopy") == "true");
+                        else if (Folder(id) is JsonNode folder && Arg("IsCopy") != "true" && id != target) folder["pid"] = int.Parse(target);
+                    }
+                    return Ok("");
+                }
+            case "/api/YunPan/FileMoveTo":
+                {
+                    var file = File(Arg("fileGuid"));
+                    if (file == null || !int.TryParse(Arg("folderId"), out _)) return Fail("文件不存在");
+                    MoveOrCopy(file, Arg("folderId"), Arg("isMove") != "true");
+                    return Ok("");
+                }
+            case "/api/CloudPan/PanUploadFiles":
+            case "/api/CloudPan/ClassPanUploadFiles":
+            case "/api/CloudPan/SchoolPanUploadFiles":
+                {
+                    if (upload.bytes == null) return Fail("没有文件");
+                    string guid = Guid.NewGuid().ToString("N");
+                    blobs[guid] = upload;
+                    pending.Add(guid);
+                    return Ok(new JsonObject
+                    {
+                        ["id"] = 0, ["guid"] = guid, ["fileName"] = upload.name, ["fileSize"] = upload.bytes.Length / 1024.0, ["fileType"] = 0, ["createTime"] = now,
+                        ["fileUrl"] = origin + "/Filedown/YunFileDown?guid=" + guid, ["oSSMD5"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(upload.bytes)),
+                        ["oSSUrl"] = origin + "/Filedown/YunFileDown?guid=" + guid, ["ownnerId"] = uid, ["ownnerType"] = path.Contains("Class") ? 2 : path.Contains("School") ? 3 : 1,
+                        ["state"] = 0, ["folderID"] = 0, ["delTime"] = "0001-01-01T00:00:00",
+                    });
+                }
+            case "/api/CloudPan/ProUploadFiles":
+                return Confirm(1, "0", Arg("guid"));
+            case "/api/CloudPan/UploadFiles":
+                return mine.Contains(Arg("ClassId")) ? Confirm(2, Arg("ClassId"), Arg("guid")) : Fail("没有权限");
+            case "/api/CloudPan/SchoolUploadFiles":
+                return Confirm(3, "0", Arg("Guid"));
+            case "/api/CloudPan/PersonalRecycleBin":
+                return Ok(new JsonObject { ["files"] = List(Files(1, "0", true).Select(f => f.DeepClone())), ["folders"] = new JsonArray() });
+            case "/api/CloudPan/EmptyRecycleBin":
+                foreach (var f in Files(1, "0", true).ToList()) DeleteFile(f, false);
+                return Ok("");
+        }
         return null;
     }
 }
