@@ -2049,20 +2049,20 @@ namespace SmartCampus
             string pageQuery = "?id=" + content.ApprovalId + "&Token=" + UserLogin.accessToken;
             if (content.NoticeType == "officread")
             {
-                System.Diagnostics.Process.Start(pagePrefix + "documentdetail.html" + pageQuery);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pagePrefix + "documentdetail.html" + pageQuery) { UseShellExecute = true });
             }
             else if (content.NoticeType == "officexamine")
             {
-                System.Diagnostics.Process.Start(pagePrefix + "approve.html" + pageQuery);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pagePrefix + "approve.html" + pageQuery) { UseShellExecute = true });
             }
             else if (content.NoticeType == "form")
             {
                 AccountManage.GetSettingShow(content.ApprovalId.ToString(), "0");
-                System.Diagnostics.Process.Start(pagePrefix + "formongoingedit.html" + pageQuery);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pagePrefix + "formongoingedit.html" + pageQuery) { UseShellExecute = true });
             }
             else if (content.NoticeType == "examine")
             {
-                System.Diagnostics.Process.Start(pagePrefix + "ApplyDetail.html" + pageQuery);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pagePrefix + "ApplyDetail.html" + pageQuery) { UseShellExecute = true });
             }
             else if (content.NoticeType == "officpublic")
             {
@@ -2334,7 +2334,7 @@ namespace SmartCampus
 
         private void AllTask_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start(UserLogin.schoolUrl + "/Web/Skin/Six/Tpl/Default/moreTaskList.html?Token=" + UserLogin.accessToken);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(UserLogin.schoolUrl + "/Web/Skin/Six/Tpl/Default/moreTaskList.html?Token=" + UserLogin.accessToken) { UseShellExecute = true });
         }
 
         private void imgRefreshAgentToday_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

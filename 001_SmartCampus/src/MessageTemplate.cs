@@ -1777,7 +1777,7 @@ namespace SmartCampus
                     if (chat.info != "")
                     {
                         // An own file opens from its stored path with the shell's default handler.
-                        System.Diagnostics.Process.Start(chat.info);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(chat.info) { UseShellExecute = true });
                     }
                     else
                     {
@@ -1799,7 +1799,7 @@ namespace SmartCampus
                         }
                         else
                         {
-                            Process.Start(UserDefinition.FilePath + "\\" + fileName);
+                            Process.Start(new System.Diagnostics.ProcessStartInfo(UserDefinition.FilePath + "\\" + fileName) { UseShellExecute = true });
                         }
                     }
                 }

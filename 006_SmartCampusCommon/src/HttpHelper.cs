@@ -19,7 +19,7 @@ namespace SmartCampusCommon
         {
             try
             {
-                if (!Uri.IsWellFormedUriString(url, UriKind.Absolute))
+                if (!url.Contains("://"))
                     url = (UserLogin.schoolUrl ?? "").TrimEnd('/') + url;
                 using (var request = new HttpRequestMessage(method, url) { Content = content })
                 {

@@ -22,16 +22,12 @@ namespace NIM
 
     public enum NIMLoginStep
     {
-        kNIMLoginStepLinking = 0,
-        kNIMLoginStepLink = 1,
-        kNIMLoginStepLogining = 2,
         kNIMLoginStepLogin = 3,
     }
 
     public enum NIMLogoutType
     {
         kNIMLogoutChangeAccout = 1,
-        kNIMLogoutKickout = 2,
         kNIMLogoutAppExit = 3,
     }
 
@@ -46,7 +42,6 @@ namespace NIM
 
     public enum NIMClientType
     {
-        kNIMClientTypeDefault = 0,
         kNIMClientTypeAndroid = 1,
         kNIMClientTypePCWindows = 4,
     }
@@ -54,9 +49,6 @@ namespace NIM
     public enum NIMProxyType
     {
         kNIMProxyNone = 0,
-        kNIMProxyHttp11 = 1,
-        kNIMProxySocks4 = 4,
-        kNIMProxySocks5 = 5,
     }
 
     public class NIMLoginResult
@@ -65,10 +57,7 @@ namespace NIM
         public ResponseCode Code { get; set; }
     }
 
-    public class NIMLogoutResult
-    {
-        public ResponseCode Code { get; set; }
-    }
+    public class NIMLogoutResult { }
 
     public class NIMKickoutResult { }
     public class NIMMultiSpotLoginNotifyResult { }
@@ -109,7 +98,7 @@ namespace NIM
         public static void Logout(NIMLogoutType logoutType, LogoutResultDelegate @delegate)
         {
             Account = null;
-            @delegate?.Invoke(new NIMLogoutResult { Code = ResponseCode.kNIMResSuccess });
+            @delegate?.Invoke(new NIMLogoutResult());
         }
 
         public static void Cleanup()

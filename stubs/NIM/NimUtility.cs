@@ -8,7 +8,6 @@ namespace NimUtility
     public enum SdkLogLevel
     {
         Pro = 5,
-        App = 6,
     }
 
     public class SdkCommonSetting
