@@ -46,22 +46,13 @@ namespace SmartCampus
         public double Speed { get; set; }
         public string ErrMessage { get; set; }
 
-        public string LengthInfo { get { return FormatSize(Length); } }
-        public string SizeInfo { get { return FormatSize(Size); } }
-        public string SpeedInfo { get { return FormatSize((long)Speed) + "/s"; } }
+        public string LengthInfo { get { return CommonInfo.FileSizeUnit("1", Length); } }
+        public string SizeInfo { get { return CommonInfo.FileSizeUnit("1", Size); } }
+        public string SpeedInfo { get { return CommonInfo.FileSizeUnit("1", Speed) + "/s"; } }
         /// <summary>
         /// 进度百分比
         /// </summary>
         public double Progress { get { return Length > 0 ? Math.Min(100.0, Size * 100.0 / Length) : 0; } }
-
-        public static string FormatSize(long size)
-        {
-            if (size >= 1024 * 1024)
-                return (size / 1024.0 / 1024.0).ToString("F2") + "MB";
-            if (size >= 1024)
-                return (size / 1024.0).ToString("F2") + "KB";
-            return size + "B";
-        }
     }
 
     /// <summary>

@@ -15,7 +15,10 @@ namespace SmartCampusCommon
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
-        private static string Send(HttpMethod method, string url, HttpContent content)
+        /// <summary>
+        /// 发送请求，成功时用 read 读出应答（默认读为文本）
+        /// </summary>
+        private static string Send(HttpMethod method, string url, HttpContent content, Func<HttpContent, string> read = null)
         {
             try
             {
@@ -29,7 +32,7 @@ namespace SmartCampusCommon
                     {
                         if (!response.IsSuccessStatusCode)
                             return "";
-                        return response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                        return read == null ? response.Content.ReadAsStringAsync().GetAwaiter().GetResult() : read(response.Content);
                     }
                 }
             }
@@ -84,28 +87,14 @@ namespace SmartCampusCommon
         /// </summary>
         public static string DownloadFile(string url, string name, string address)
         {
-            try
+            return Send(HttpMethod.Get, url, null, body =>
             {
                 string dir = Path.IsPathRooted(address) ? address : Path.Combine(SQLiteConnect.savepath, address);
                 Directory.CreateDirectory(dir);
-                using (var request = new HttpRequestMessage(HttpMethod.Get, url))
-                {
-                    if (!string.IsNullOrEmpty(UserLogin.accessToken))
-                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", UserLogin.accessToken);
-                    using (var response = client.Send(request))
-                    {
-                        if (!response.IsSuccessStatusCode)
-                            return "";
-                        string path = Path.Combine(dir, name);
-                        File.WriteAllBytes(path, response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
-                        return path;
-                    }
-                }
-            }
-            catch
-            {
-                return "";
-            }
+                string path = Path.Combine(dir, name);
+                File.WriteAllBytes(path, body.ReadAsByteArrayAsync().GetAwaiter().GetResult());
+                return path;
+            });
         }
 
         /// <summary>

@@ -169,7 +169,7 @@ namespace SmartCampusCommon
 
         public static bool IsSetting(string sql)
         {
-            return Query(0, sql).Rows.Count > 0;
+            return IsInfoExists(0, sql);
         }
 
         public static void UpdateSetting(string sql)

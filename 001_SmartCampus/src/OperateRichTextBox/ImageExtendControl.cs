@@ -16,7 +16,7 @@ namespace SmartCampus.OperateRichTextBox
             set
             {
                 _image = value;
-                Source = value == null ? null : ImageCovertHelper.ToBitmapSource(value);
+                Source = value == null ? null : Login.ToBitmapSource(value);
             }
         }
     }
@@ -62,19 +62,6 @@ namespace SmartCampus.OperateRichTextBox
             var stream = new MemoryStream();
             encoder.Save(stream);
             return new System.Drawing.Bitmap(stream);
-        }
-
-        public static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
-        {
-            var stream = new MemoryStream();
-            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-            stream.Position = 0;
-            var image = new BitmapImage();
-            image.BeginInit();
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.StreamSource = stream;
-            image.EndInit();
-            return image;
         }
 
         public static System.Drawing.Bitmap OpenFileToBitmap(string path)
