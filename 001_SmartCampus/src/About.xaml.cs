@@ -25,7 +25,7 @@ namespace SmartCampus
         private About(string name)
         {
             InitializeComponent();
-            if (name == "exit")
+            if (name != "Updata")
             {
                 title.Content = "退出";
                 message.Text = "切换账号，还是退出程序？";
@@ -41,7 +41,7 @@ namespace SmartCampus
         }
 
         /// <summary>
-        /// name 为 "exit" 时询问切换账号或退出；为 "Updata" 时向服务器查询版本，有新版本就打开更新窗口
+        /// name 为 "Updata" 时向服务器查询版本，有新版本就打开更新窗口；其他时询问切换账号或退出
         /// </summary>
         public static void ShowDialog(string name, Window owner)
         {

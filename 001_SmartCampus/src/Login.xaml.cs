@@ -647,6 +647,7 @@ namespace SmartCampus
             Grid gridmain = new Grid();
             gridmain.Background = new SolidColorBrush(Color.FromArgb(0, 0, 0, 0));
             gridmain.MouseLeftButtonDown += closeSchoolList_MouseLeftButtonDown;
+            Grid.SetRowSpan(gridmain, 2);
             grid1.Children.Add(gridmain);
             gridmain.Children.Add(lstschoolList);
 

@@ -790,7 +790,7 @@ namespace SmartCampus
 
         private void setdownloadapp1_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://203.0.113.10:1000/Web/Skin//Six//login/downApp.html");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://203.0.113.10:1000/Web/Skin//Six//login/downApp.html") { UseShellExecute = true });
         }
 
         private void Exit_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

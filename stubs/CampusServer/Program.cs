@@ -37,7 +37,7 @@ public class Store
     readonly Dictionary<string, string> captchas = new Dictionary<string, string>();
     /// <summary>Uploaded bytes by guid (avatars, disk files, pending uploads).</summary>
     readonly ConcurrentDictionary<string, (string name, byte[] bytes)> blobs = new ConcurrentDictionary<string, (string, byte[])>();
-    /// <summary>The last captcha issued to each phone number: the stand-in of the text message.</summary>
+    /// <summary>The last captcha issued to each phone number; the text message itself is written to the console.</summary>
     public static ConcurrentDictionary<string, string> SentCaptchas = new ConcurrentDictionary<string, string>();
     /// <summary>Uploaded guids not yet put into a folder by a confirm call.</summary>
     readonly HashSet<string> pending = new HashSet<string>();
@@ -111,7 +111,7 @@ public class Store
 
         if (path.StartsWith("/upload/") || path == "/Filedown/YunFileDown" || path == "/OfficDown/GetFile")
         {
-            string guid = path.StartsWith("/upload/") ? path.Split('/')[2] : args.GetValueOrDefault("guid", "");
+            string guid = path.StartsWith("/upload/") ? Path.GetFileNameWithoutExtension(path) : args.GetValueOrDefault("guid", "");
             if (!blobs.TryGetValue(guid, out var blob)) { ctx.Response.StatusCode = 404; return; }
             ctx.Response.ContentType = "application/octet-stream";
             await ctx.Response.Body.WriteAsync(blob.bytes);
@@ -141,6 +141,7 @@ public class Store
             case "/api/Account/ChangePhoneCaptcha":
                 if (Find(Arr("users"), "phone", Arg("mobile")) == null) return Fail("手机号未注册");
                 captchas[Arg("mobile")] = SentCaptchas[Arg("mobile")] = Random.Shared.Next(100000, 1000000).ToString();
+                Console.WriteLine("captcha for " + Arg("mobile") + ": " + captchas[Arg("mobile")]);
                 return Ok("");
             case "/api/Account/ReSetpass":
                 {
@@ -202,7 +203,7 @@ public class Store
                     if (upload.bytes == null) return Fail("没有文件");
                     string guid = Guid.NewGuid().ToString("N");
                     blobs[guid] = upload;
-                    return Ok(new JsonArray(origin + "/upload/" + guid + "/" + Uri.EscapeDataString(upload.name)));
+                    return Ok(new JsonArray(origin + "/upload/" + guid + Path.GetExtension(upload.name)));
                 }
             case "/api/School/ClassRoomList":
                 return Ok(List(Arr("classes").Select(c => { var x = c.DeepClone(); x["schoolId"] = data["school"]["id"].DeepClone(); x["state"] = 1; return x; })));
@@ -257,16 +258,6 @@ public class Store
                 }
             case "/api/Common/GetUserMenuList":
                 return Ok(Arr("menus").DeepClone());
-            case "/api/Offic/ReadOfficial":
-            case "/api/Offic/AgreeOfficial":
-            case "/api/Offic/RefuseOfficial":
-            case "/api/CloudForm/SettingShow":
-            case "/api/Offic/GetModel":
-            case "/api/Examine/GetExamine":
-            case "/api/Student/GetAStudent":
-            case "/api/Account/ScanLoginCode":
-            case "/api/Common/UploadFileText":
-                return Ok(null);
         }
         return Disk(path, a, uid, mine, upload, origin) ?? Fail("没有这个接口: " + path);
     }
@@ -288,7 +279,7 @@ public class Store
         string now = DateTime.Now.ToString("s");
         bool Mine(JsonNode x) => S(x["ownnerType"]) == "1" ? S(x["ownnerId"]) == uid : S(x["ownnerType"]) == "2" ? mine.Contains(S(x["ownnerClass"])) : true;
         IEnumerable<JsonNode> Folders(int kind, string cls) => Arr("folders").Where(f => S(f["ownnerType"]) == kind.ToString() && Mine(f) && (kind != 2 || S(f["ownnerClass"]) == cls));
-        IEnumerable<JsonNode> Files(int kind, string cls, bool binned = false) => Arr("files").Where(f => S(f["ownnerType"]) == kind.ToString() && Mine(f) && (kind != 2 || S(f["ownnerClass"]) == cls) && (S(f["state"]) == "1") == binned);
+        IEnumerable<JsonNode> Files(int kind, string cls) => Arr("files").Where(f => S(f["ownnerType"]) == kind.ToString() && Mine(f) && (kind != 2 || S(f["ownnerClass"]) == cls));
         string Cls() => Arg("classId") is var c && c != "" && c != "0" ? c : mine.FirstOrDefault() ?? "0";
         JsonObject Tree(JsonNode f) => new JsonObject
         {
@@ -367,16 +358,11 @@ public class Store
             twin["folderID"] = int.Parse(target);
             Arr("files").Add(twin);
         }
-        void DeleteFolder(JsonNode folder, bool recycle)
+        void DeleteFolder(JsonNode folder)
         {
-            foreach (var child in Arr("folders").Where(c => S(c["pid"]) == S(folder["id"])).ToList()) DeleteFolder(child, recycle);
-            foreach (var f in Arr("files").Where(f => S(f["folderID"]) == S(folder["id"]) && S(f["ownnerType"]) == S(folder["ownnerType"])).ToList()) DeleteFile(f, recycle);
+            foreach (var child in Arr("folders").Where(c => S(c["pid"]) == S(folder["id"])).ToList()) DeleteFolder(child);
+            foreach (var f in Arr("files").Where(f => S(f["folderID"]) == S(folder["id"]) && S(f["ownnerType"]) == S(folder["ownnerType"])).ToList()) Arr("files").Remove(f);
             Arr("folders").Remove(folder);
-        }
-        void DeleteFile(JsonNode file, bool recycle)
-        {
-            if (recycle) { file["state"] = 1; file["delTime"] = now; }
-            else Arr("files").Remove(file);
         }
         IEnumerable<string> Ids(string key) => Arg(key).Split(',', StringSplitOptions.RemoveEmptyEntries);
 
@@ -414,7 +400,6 @@ public class Store
             case "/api/CloudPan/AddSchoolFolder":
                 return NewFolder(3, "0");
             case "/api/CloudPan/ProEditFolder":
-            case "/api/CloudPan/EditSchoolFolder":
                 {
                     var folder = Folder(Arg("id"));
                     if (folder == null) return Fail("文件夹不存在");
@@ -427,7 +412,7 @@ public class Store
                 {
                     var files = Ids("ids").Select(File).Where(f => f != null).ToList();
                     if (files.Count == 0) return Fail("文件不存在");
-                    foreach (var f in files) DeleteFile(f, S(f["ownnerType"]) == "1");
+                    foreach (var f in files) Arr("files").Remove(f);
                     return Ok("");
                 }
             case "/api/CloudPan/ProDeleteFolder":
@@ -435,7 +420,7 @@ public class Store
                 {
                     var folders = Ids("ids").Select(Folder).Where(f => f != null).ToList();
                     if (folders.Count == 0) return Fail("文件夹不存在");
-                    foreach (var f in folders) DeleteFolder(f, S(f["ownnerType"]) == "1");
+                    foreach (var f in folders) DeleteFolder(f);
                     return Ok("");
                 }
             case "/api/CloudPan/MoveOrCopy":
@@ -479,11 +464,6 @@ public class Store
                 return mine.Contains(Arg("ClassId")) ? Confirm(2, Arg("ClassId"), Arg("guid")) : Fail("没有权限");
             case "/api/CloudPan/SchoolUploadFiles":
                 return Confirm(3, "0", Arg("Guid"));
-            case "/api/CloudPan/PersonalRecycleBin":
-                return Ok(new JsonObject { ["files"] = List(Files(1, "0", true).Select(f => f.DeepClone())), ["folders"] = new JsonArray() });
-            case "/api/CloudPan/EmptyRecycleBin":
-                foreach (var f in Files(1, "0", true).ToList()) DeleteFile(f, false);
-                return Ok("");
         }
         return null;
     }

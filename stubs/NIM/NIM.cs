@@ -92,7 +92,8 @@ namespace NIM
             bool ok = AppKey != null && !string.IsNullOrEmpty(appKey) && !string.IsNullOrEmpty(account) && !string.IsNullOrEmpty(token);
             if (ok)
                 Account = account;
-            handler?.Invoke(new NIMLoginResult { LoginStep = NIMLoginStep.kNIMLoginStepLogin, Code = ok ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResParameterError });
+            // as the SDK does, the result comes from its own thread
+            System.Threading.ThreadPool.QueueUserWorkItem(_ => handler?.Invoke(new NIMLoginResult { LoginStep = NIMLoginStep.kNIMLoginStepLogin, Code = ok ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResParameterError }));
         }
 
         public static void Logout(NIMLogoutType logoutType, LogoutResultDelegate @delegate)

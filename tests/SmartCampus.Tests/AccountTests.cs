@@ -75,12 +75,15 @@ namespace SmartCampus.Tests
         {
             LogIn();
             SQLiteConnect.savepath = Path.Combine(Path.GetTempPath(), "sc-avatar-" + System.Guid.NewGuid().ToString("N"));
-            string local = Path.Combine(Path.GetTempPath(), "face.png");
+            string local = Path.Combine(Path.GetTempPath(), "我的 face.png");
             File.WriteAllBytes(local, new byte[] { 137, 80, 78, 71, 1, 2, 3 });
             string url = JObject.Parse(AccountManage.UploadFace(local))["data"][0].ToString();
             string dir = EncrytAnddecryt.MD5Encrypt(UserLogin.nameid);
-            AccountManage.GetHeadImage(url, "face.png", dir);
-            Assert.Equal(File.ReadAllBytes(local), File.ReadAllBytes(Path.Combine(SQLiteConnect.savepath, dir, "face.png")));
+            // saved and reopened, as PerInfo does, under the part of the URL after the last '/'
+            string name = url.Substring(url.LastIndexOf("/") + 1);
+            Assert.Equal(name, System.Uri.UnescapeDataString(name));
+            AccountManage.GetHeadImage(url, name, dir);
+            Assert.Equal(File.ReadAllBytes(local), File.ReadAllBytes(Path.Combine(SQLiteConnect.savepath, dir, name)));
         }
 
         [Fact]

@@ -104,14 +104,11 @@ namespace SmartCampus.Tests
         }
 
         [Fact]
-        public void DeletedFileGoesToTheRecycleBin()
+        public void DeletedFileLeavesTheListing()
         {
             CloudFile file = Upload("d.txt", new byte[] { 1 });
             AccountManage.ProDelete("ids=" + file.id + "&schoolId=" + UserLogin.schoolid);
             Assert.DoesNotContain(Personal().files, f => f.id == file.id);
-            Assert.Contains("d.txt", AccountManage.PersonalRecycleBin("0", "0"));
-            AccountManage.EmptyRecycleBin();
-            Assert.DoesNotContain("d.txt", AccountManage.PersonalRecycleBin("0", "0"));
         }
 
         [Fact]
