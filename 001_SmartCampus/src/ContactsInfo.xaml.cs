@@ -165,6 +165,7 @@ namespace SmartCampus
                     this.teamname.Tag = ((FriendList)item.Header).UserId;
                     contentname.Tag = this.teamname.Tag;
                     contentname.Text = this.teamname.Text;
+                    contenthead.Background = new ImageBrush(((FriendList)item.Header).UserHead);
                     teamid = this.teamname.Tag.ToString();
                     NIM.Team.TeamAPI.QueryTeamMembersInfo(this.teamname.Tag.ToString(), delegate (string tid, int coutn, bool hasUinfo, NIM.Team.NIMTeamMemberInfo[] info)
                     {

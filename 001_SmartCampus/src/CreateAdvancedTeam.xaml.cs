@@ -45,11 +45,14 @@ namespace SmartCampus
         }
 
         /// <summary>
-        /// 程序保存的教师、学生和家长，每人一个勾选框
+        /// 程序保存的教师、学生和家长，每人一个勾选框；还没读过时像 CommonInfo.lookUserInfo 一样从本地库读
         /// </summary>
         private void LoadContacts()
         {
             var added = new HashSet<string> { UserLogin.nameid };
+            UserDefinition.Allteacher = UserDefinition.Allteacher ?? SmartCampusCommon.SQLiteConnect.GetAlldata(1);
+            UserDefinition.Alldtstudent = UserDefinition.Alldtstudent ?? SmartCampusCommon.SQLiteConnect.GetAlldata(0);
+            UserDefinition.Alldtparent = UserDefinition.Alldtparent ?? SmartCampusCommon.SQLiteConnect.GetAlldata(2);
             AddContacts(UserDefinition.Allteacher, "user_id", "[教师]", added);
             AddContacts(UserDefinition.Alldtstudent, "id", "[学生]", added);
             AddContacts(UserDefinition.Alldtparent, "user_id", "[家长]", added);
@@ -84,7 +87,7 @@ namespace SmartCampus
                     Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         if (data.TeamEvent.ResponseCode == NIM.ResponseCode.kNIMResSuccess)
-                            new TeamList(UserDefinition.MainWindow.TeamGroupList).LoadTeams();
+                            UserDefinition.MainWindow._teamList.LoadTeams();
                         else
                             MessageBox.Show("创建失败:" + data.TeamEvent.ResponseCode);
                     }));

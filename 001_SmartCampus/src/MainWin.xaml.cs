@@ -72,7 +72,7 @@ namespace SmartCampus
         private TeacherGroupList tgl = null;
         private bool _notifyNetworkDisconnect = true;
         public bool _beKicked = false;
-        private TeamList _teamList = null;
+        internal TeamList _teamList = null;
         private readonly Dictionary<string, NIM.Friend.NIMFriendProfile> _friendsDictionary = new Dictionary<string, NIM.Friend.NIMFriendProfile>();
         private readonly SessionList _sessionList = null;
         private bool recall = false;
@@ -1495,6 +1495,12 @@ namespace SmartCampus
             else if (content.MessageType == NIM.NIMMessageType.kNIMMessageTypeFile)
             {
                 record.info_url = FileInfoJson(content as NIM.NIMFileMessage);
+                if (!fromFriend && !string.IsNullOrEmpty(content.LocalFilePath))
+                {
+                    // sent from this program: the file is here already
+                    record.info = content.LocalFilePath;
+                    record.isdownload = "1";
+                }
                 if (fromFriend)
                     spnl.Children.Add(MessageTemplate.friendFile(sid, record));
                 else
@@ -1504,7 +1510,7 @@ namespace SmartCampus
             {
                 return;
             }
-            record.isdownload = "0";
+            record.isdownload = record.isdownload ?? "0";
             SQLiteConnect.fillChatMsgList(record);
         }
 

@@ -231,7 +231,7 @@ namespace SmartCampus
         public void RotateRight(System.Windows.Controls.Image img)
         {
             TransformGroup gr = img.RenderTransform as TransformGroup;
-            TransformGroup cloneTransform = gr.CloneCurrentValue();
+            TransformGroup cloneTransform = gr;
 
             if (cloneTransform != null)
             {
@@ -239,7 +239,6 @@ namespace SmartCampus
                 RotateTransform rtSave = cloneTransform.Children[2] as RotateTransform;
                 //获取当前旋转的度数并增加90度 
                 rtSave.Angle += 90;
-                img.RenderTransform = cloneTransform;
             }
         }
 

@@ -369,8 +369,8 @@ namespace SmartCampus
                             if (userid == "1")
                             {
                                 // With userid "1", new rows go in at position 2 so they stay below
-                                // the first two entries. An empty list takes position 0.
-                                MainW.recentSessionList.Items.Insert(((MainW.recentSessionList.Items.Count == 0) ? 0 : 2), AddTree);
+                                // the first two entries. A shorter list takes it at its end.
+                                MainW.recentSessionList.Items.Insert(Math.Min(MainW.recentSessionList.Items.Count, 2), AddTree);
                             }
                             else
                             {

@@ -49,18 +49,23 @@ namespace SmartCampus
         }
 
         /// <summary>
-        /// 成为当前聊天页，首次加载时显示本地保存的聊天记录
+        /// 成为当前聊天页，首次加载时显示本地保存的聊天记录：与 MessageTemplate.QueryMsg 相同，
+        /// 最上面是“查看更多”，每条消息上面是它的时间
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             UserDefinition.WinTalk = this;
             if (messageinfo.Children.Count == 0)
             {
+                messageinfo.Children.Add(MessageTemplate.searchMsg(userId, "查看更多"));
                 foreach (Chat chat in SQLiteConnect.GetChatMsg(userId, 1))
                 {
                     StackPanel row = MessageRow(chat);
-                    if (row != null)
-                        messageinfo.Children.Add(row);
+                    if (row == null)
+                        continue;
+                    DateTime time = SmartCampusTool.DateTimeConvert.FromTimetag(chat.infotime, true);
+                    messageinfo.Children.Add(MessageTemplate.searchMsg(userId, time.ToShortDateString() + " " + time.ToLongTimeString()));
+                    messageinfo.Children.Add(row);
                 }
             }
             messageScroll.ScrollToEnd();

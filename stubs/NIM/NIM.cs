@@ -475,6 +475,7 @@ namespace NIM.Team
         {
             info.TeamId = (++nextTeam).ToString();
             info.TeamValid = true;
+            info.TeamIcon = info.TeamIcon ?? "";
             Store.Teams[info.TeamId] = info;
             Store.Members[info.TeamId] = new List<NIMTeamMemberInfo> { new NIMTeamMemberInfo { AccountId = ClientAPI.Account, Type = NIMTeamUserType.kNIMTeamUserTypeCreator } };
             Invite(info.TeamId, idList, postscript, null);
@@ -538,10 +539,10 @@ namespace NIM.User
     {
         public static EventHandler<UserNameCardChangedArgs> UserNameCardChangedHandler;
 
-        /// <summary>A card for each asked id; the stand-in knows no names or icons of its own.</summary>
+        /// <summary>The stand-in knows no names or icons: it answers no cards, so callers keep their local names.</summary>
         public static void QueryUserNameCardOnline(List<string> accountIdList, GetUserNameCardResultDelegate resultDelegate)
         {
-            resultDelegate?.Invoke(accountIdList.Select(id => new UserNameCard { AccountId = id, NickName = "", IconUrl = "" }).ToArray());
+            resultDelegate?.Invoke(new UserNameCard[0]);
         }
     }
 }
