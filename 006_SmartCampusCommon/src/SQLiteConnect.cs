@@ -121,6 +121,7 @@ namespace SmartCampusCommon
             };
             for (int i = 0; i < settings.GetLength(0); i++)
                 Exec(0, "INSERT OR IGNORE INTO Setting (Name, Type, Describe, UpdateDate) VALUES (@p0, @p1, @p2, @p3)", settings[i, 0], settings[i, 1], settings[i, 2], now);
+            Directory.CreateDirectory(settings[0, 1]);
         }
 
         /// <summary>
@@ -483,7 +484,7 @@ namespace SmartCampusCommon
 
         public static List<CloudYun> GetCloudyun()
         {
-            return Query(1, "SELECT * FROM Cloud ORDER BY Id DESC").Rows.Cast<DataRow>().Select(r => new CloudYun
+            return Query(1, "SELECT * FROM Cloud ORDER BY Id").Rows.Cast<DataRow>().Select(r => new CloudYun
             {
                 ids = Str(r, "Id"), guid = Str(r, "guid"), fileName = Str(r, "fileName"), fileSize = Str(r, "fileSize"), fileType = Int(r, "fileType"),
                 createTime = DateTime.TryParse(Str(r, "createTime"), out DateTime t) ? t : DateTime.MinValue, folderID = Int(r, "folderID"),

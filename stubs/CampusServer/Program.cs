@@ -302,7 +302,8 @@ public class Store
                 ["files"] = List(files.Select(f => f.DeepClone())), ["folders"] = List(folders.Select(f => (JsonNode)Tree(f))),
             };
             var reply = Ok(d);
-            if (d["files"].AsArray().Count == 0 && d["folders"].AsArray().Count == 0) reply["status"] = 0;
+            // an empty folder listing answers status 0; a search answers 1, with empty lists when nothing matches
+            if (Arg("search") != "99" && d["files"].AsArray().Count == 0 && d["folders"].AsArray().Count == 0) reply["status"] = 0;
             return reply;
         }
         JsonObject Pan(int kind, string cls)

@@ -68,7 +68,10 @@ namespace SmartCampus.Tests
             CloudFile file = Upload("成绩单.xlsx", bytes);
             Assert.Equal(0, file.folderID);
             Assert.Equal("成绩单.xlsx", AccountManage.GetSearchPerYun("folderId=0&search=99&keyword=成绩").data.files.Single().fileName);
-            Assert.Equal(0, AccountManage.GetSearchPerYun("folderId=0&search=99&keyword=没有").status);
+            // NetDisk shows "未搜索到相关文件" only for status 1 with no files
+            SearchPersonalCloud none = AccountManage.GetSearchPerYun("folderId=0&search=99&keyword=没有");
+            Assert.Equal(1, none.status);
+            Assert.Empty(none.data.files);
             string dir = Path.Combine(Path.GetTempPath(), "sc-down-" + System.Guid.NewGuid().ToString("N"));
             AccountManage.DownloadFile(UserLogin.schoolUrl + "/Filedown/YunFileDown?guid=" + file.guid, "成绩单.xlsx", dir);
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(dir, "成绩单.xlsx")));

@@ -25,6 +25,7 @@ namespace SmartCampus.Tests
         public void SavedSettingsComeBack()
         {
             Assert.Equal("1", Setting("10002"));
+            Assert.True(Directory.Exists(Setting("10001")));
             string[] commslist =
             {
                 string.Format("UPDATE Setting SET Type='{0}',UpdateDate='{1}' WHERE Name='{2}'", "D:\\下载\\it''s", DateTime.Now.ToString("s"), "10001"),
@@ -106,8 +107,10 @@ namespace SmartCampus.Tests
         public void CloudTransfersComeBack()
         {
             Assert.Equal(1, SQLiteConnect.fillCloud(new CloudYun { guid = "g1", fileName = "教案.docx", fileSize = "12KB", createTime = new DateTime(2026, 12, 1, 8, 0, 0), localpath = "D:\\教案.docx", upordown = 1 }));
-            CloudYun back = SQLiteConnect.GetCloudyun().Single();
-            Assert.Equal("教案.docx", back.fileName);
+            SQLiteConnect.fillCloud(new CloudYun { guid = "g2", fileName = "b.txt", createTime = DateTime.Now, upordown = 0 });
+            // in stored order: NetDisk walks the list from its end so that the last shows first
+            CloudYun back = SQLiteConnect.GetCloudyun().First();
+            Assert.Equal(new[] { "教案.docx", "b.txt" }, SQLiteConnect.GetCloudyun().Select(c => c.fileName));
             Assert.Equal(new DateTime(2026, 12, 1, 8, 0, 0), back.createTime);
             Assert.Equal(1, back.upordown);
         }
