@@ -326,7 +326,7 @@ namespace SmartCampus
                     this.UserCue.Visibility = Visibility.Visible;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        string grant_type = "grant_type=" + "password" + "&username=" + txtUserID.Text + "&password=" + txtPWD.Password;
+                        string grant_type = "grant_type=" + "password" + "&username=" + Uri.EscapeDataString(txtUserID.Text) + "&password=" + Uri.EscapeDataString(txtPWD.Password);
                         string resultmessage = AccountManage.Login(grant_type);
 
                         if (resultmessage != "1")

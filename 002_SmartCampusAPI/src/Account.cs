@@ -1,3 +1,4 @@
+using System;
 using SmartCampusCommon;
 using SmartCampusNimSDK;
 
@@ -125,9 +126,9 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string SetReSetpass(string captcha, string mobile, string pass)
         {
-            // All three values go into the query string in the order captcha, mobile, pass. The
-            // captcha must come from an earlier GetPhoneCaptcha call for the same mobile.
-            return HttpHelper.SendGet(httpurl + CampusApi.ReSetpass + "?captcha=" + captcha + "&mobile=" + mobile + "&pass=" + pass);
+            // All three values go URL-encoded into the query string in the order captcha, mobile, pass.
+            // The captcha must come from an earlier GetPhoneCaptcha call for the same mobile.
+            return HttpHelper.SendGet(httpurl + CampusApi.ReSetpass + "?captcha=" + Uri.EscapeDataString(captcha) + "&mobile=" + Uri.EscapeDataString(mobile) + "&pass=" + Uri.EscapeDataString(pass));
         }
 
         /// <summary>

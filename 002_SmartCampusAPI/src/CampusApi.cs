@@ -65,7 +65,7 @@ namespace SmartCampusAPI
         /// <summary>
         /// 下载文件
         /// </summary>
-        public static string DownloadYun = "Filedown/YunFileDown";
+        public static string DownloadYun = "/Filedown/YunFileDown";
 
         /// <summary>
         /// Folder listing used by GetYunpanList, sent without query parameters.

@@ -49,26 +49,7 @@ namespace SmartCampusBLL
                     // does not overwrite it, so it must be cleared before logging in again.
                     if (UserLogin.accessToken == null || UserLogin.accessToken == "")//保存token
                     {
-
-                        // Extracts the token by text position, not by JSON key: the token must be
-                        // the first property of the body, and its value must hold no ',' or ':'
-                        // characters.
-                        string[] sArray = ss.Split(new char[] { ',' });
-                        string[] strOne = sArray[0].Split(new char[] { ':' });
-                        // Strips the opening '{' and quote and the closing quote from the key. For
-                        // {"access_token":"x",...} the first chunk is {"access_token", so the
-                        // first Remove(0, 2) leaves access_token" and the Substring drops the
-                        // trailing quote, giving access_token.
-                        string a = strOne[0].Remove(0, 2).Substring(0, strOne[0].Remove(0, 2).Length - 1);//token
-                        // Strips the quotes around the value. "x" becomes x, so this assumes the
-                        // value is a quoted string.
-                        string b = strOne[1].Remove(0, 1).Substring(0, strOne[1].Remove(0, 1).Length - 1);//token
-                        // If the first property is not access_token, no token is stored, yet the
-                        // method still returns "1".
-                        if (a == "access_token")
-                        {
-                            UserLogin.accessToken = b;
-                        }
+                        UserLogin.accessToken = jo1["access_token"].ToString();
                     }
                     // "1" means success. Every other return value is a message or status text
                     // meant for display.

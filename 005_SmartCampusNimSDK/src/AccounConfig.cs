@@ -91,7 +91,7 @@ namespace SmartCampusNimSDK
                 if (fileFullPath.ToString() == "C:\\Windows\\system32\\accinfo.data")
                 {
                     fileFullPath = AccounConfig.GetSelfStarting();
-                    fileFullPath = fileFullPath.ToString().Substring(0, fileFullPath.ToString().LastIndexOf("\\")) + "\\accinfo.data";
+                    fileFullPath = fileFullPath != null && fileFullPath.Contains("\\") ? fileFullPath.Substring(0, fileFullPath.LastIndexOf("\\")) + "\\accinfo.data" : Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, SettingFilePath);
                 }
                 if (!File.Exists(fileFullPath))
                 {

@@ -96,7 +96,7 @@ public class Store
             }
             else
             {
-                // form bodies are sent as typed, not URL-encoded: decode loosely
+                // form bodies are URL-encoded
                 foreach (var pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
                 {
                     int i = pair.IndexOf('=');

@@ -43,9 +43,9 @@ namespace SmartCampus.Tests
             string captcha = Store.SentCaptchas["13800000002"];
             Assert.Equal("0", AccountManage.SetReSetpass("000000" == captcha ? "111111" : "000000", "13800000002", ""));
             Assert.Equal("1", AccountManage.SetReSetpass(captcha, "13800000002", ""));
-            Assert.Equal("1", AccountManage.SetReSetpass(captcha, "13800000002", "newpass"));
+            Assert.Equal("1", AccountManage.SetReSetpass(captcha, "13800000002", "new&pass+1"));
             Assert.Equal("用户名或密码错误", LogIn("13800000002", "654321"));
-            Assert.Equal("1", LogIn("13800000002", "newpass"));
+            Assert.Equal("1", LogIn("13800000002", "new&pass+1"));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace SmartCampus.Tests
         protected string LogIn(string phone = "13800000001", string password = "123456")
         {
             UserLogin.accessToken = null;
-            string result = AccountManage.Login("grant_type=password&username=" + phone + "&password=" + password);
+            string result = AccountManage.Login("grant_type=password&username=" + Uri.EscapeDataString(phone) + "&password=" + Uri.EscapeDataString(password));
             if (result == "1")
             {
                 AccountManage.GetCurrentInfo();
