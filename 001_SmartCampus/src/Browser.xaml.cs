@@ -104,7 +104,7 @@ namespace SmartCampus
             //时间戳
             string strBoundary = "----------" + DateTime.Now.Ticks.ToString("x");
             // This closing boundary is written after the file bytes and ends the multipart body.
-            byte[] postData = Encoding.ASCII.GetBytes("\r\n--" + strBoundary + "\r\n");
+            byte[] postData = Encoding.ASCII.GetBytes("\r\n--" + strBoundary + "--\r\n");
             //请求头部信息
             StringBuilder sb = new StringBuilder();
             sb.Append("--");
@@ -209,6 +209,8 @@ namespace SmartCampus
             catch (WebException ex)
             {
                 HttpWebResponse rsp = (HttpWebResponse)ex.Response;
+                if (rsp == null)
+                    return infoback;
                 StreamReader srj = new StreamReader(rsp.GetResponseStream(), Encoding.UTF8);
                 string js = srj.ReadToEnd();
                 infoback = PackReflectionEntity.Deserialize<UploadBackInfo>(js);
@@ -308,9 +310,9 @@ namespace SmartCampus
             FileInfo[] files = curDir.GetFiles();
             foreach (FileInfo info in files)
             { //如果存在则删除该附件
-                if (info.Name == sEnclosurePath)
+                if (info.Name == sFileName)
                 {
-                    string strFilePath = sDestination + "\\" + sEnclosurePath;
+                    string strFilePath = sDestination + "\\" + sFileName;
                     File.Delete(strFilePath);
                     break;
                 }

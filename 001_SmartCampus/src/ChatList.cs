@@ -161,9 +161,9 @@ namespace SmartCampus
                         item.Width = item2.Width = 265;
                         item.Header = fl;
                         item2.Header = fl2;
-                        // The parent row is tagged with the student's user id, not the parent's.
-                        // Both rows of a pair therefore carry the same Tag.
-                        item2.Tag = item.Tag = parenta.data.studentList[i].studentUserId;
+                        // Each row is tagged with its own user id, as its session is.
+                        item.Tag = parenta.data.studentList[i].studentUserId;
+                        item2.Tag = parenta.data.studentList[i].parentUserId;
                         item.Margin = item2.Margin = new Thickness(-40, 1, 0, 1);
                         item.Style = item2.Style = ContactList.FindResource("TreeViewItemStyle_Normal") as Style;
                         item.PreviewMouseDown += new MouseButtonEventHandler(Talking_MouseDoubleClick);

@@ -34,20 +34,13 @@ namespace SmartCampus
 
         /// <summary>
         /// Holds every student and parent id already listed, so a person appears once across both
-        /// tabs. With 200 slots, more than 200 distinct ids throws, and the catch in Init silently
-        /// stops loading the rest.
+        /// tabs.
         /// </summary>
-        private string[] uerid = new string[200];
+        private List<string> uerid = new List<string>();
         /// <summary>
-        /// Ids picked for the invite result. Removals rebuild this array at a shorter length, so
-        /// later picks index into a smaller array.
+        /// Ids picked for the invite result.
         /// </summary>
-        private string[] results = new string[200];
-        /// <summary>
-        /// One counter is shared by uerid during loading and by results during selection. Selection
-        /// therefore starts writing at the number of loaded students and parents, not at zero.
-        /// </summary>
-        int x = 0;
+        private List<string> results = new List<string>();
         string selectuseid = null;
         string selectname = null;
         private bool ishas = false;
@@ -166,7 +159,7 @@ namespace SmartCampus
                             {
                                 StackPanel stackp = AddContacts(230, student.data[j].id, student.data[j].name, student.data[j].headImage, false);
                                 Stduentitem.Items.Add(stackp);
-                                uerid[x++] = student.data[j].id;
+                                uerid.Add(student.data[j].id);
                             }
                         }
                     }
@@ -195,7 +188,7 @@ namespace SmartCampus
                             {
                                 StackPanel stackp = AddContacts(230, plist.data[j].user_id.ToString(), plist.data[j].name, plist.data[j].face, false);
                                 Stduentitem.Items.Add(stackp);
-                                uerid[x++] = plist.data[j].user_id.ToString();
+                                uerid.Add(plist.data[j].user_id.ToString());
 
                             }
                         }
@@ -360,8 +353,7 @@ namespace SmartCampus
                     SPanel.Children.Remove(sp);
                     if (this.SPanel.Children.Count == 0)
                         this.Confirm.IsEnabled = false;
-                    results = results.Where(str => str != friendUserid).ToArray();
-                    x--;
+                    results.Remove(friendUserid);
                     // Returns right after Remove, so the foreach never advances over the modified
                     // collection.
                     return;
@@ -372,7 +364,7 @@ namespace SmartCampus
 
             sta.Margin = new Thickness(0, 1, 0, 1);
             SPanel.Children.Add(sta);
-            results[x++] = friendUserid;
+            results.Add(friendUserid);
         }
 
         /// <summary>
@@ -385,8 +377,7 @@ namespace SmartCampus
 
             string friendid = (del.Parent as StackPanel).Tag.ToString();
             SPanel.Children.Remove(stackpanel);
-            results = results.Where(str => str != friendid).ToArray();
-            x--;
+            results.Remove(friendid);
             if (this.SPanel.Children.Count == 0)
                 this.Confirm.IsEnabled = false;
         }
@@ -409,7 +400,7 @@ namespace SmartCampus
 
         /// <summary>
         /// Forward mode: for each selected id, focus or create that contact's chat tab, then send
-        /// the text or image through it. Invite mode only collects non-null ids from results.
+        /// the text or image through it. Invite mode only collects the ids in results.
         /// </summary>
         private void confirm_Click(object sender, RoutedEventArgs e)
         {
@@ -498,8 +489,7 @@ namespace SmartCampus
             else
             {
                
-                // Drops the empty slots left in the fixed-size array.
-                Invite = results.Where(str => str != null).ToArray();
+                Invite = results.ToArray();
             }
             this.Close();
         }

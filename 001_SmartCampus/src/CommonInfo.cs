@@ -367,9 +367,14 @@ namespace SmartCampus
         public static string ReturnFileType(string path)
         {
             string fileclass = CheckTrueFileName(path);
-            if (fileclass == "208207" || fileclass == "255216" || fileclass == "7173" || fileclass == "6677" || fileclass == "13780")
+            if (fileclass == "255216" || fileclass == "7173" || fileclass == "6677" || fileclass == "13780")
             {
                 return "Image";
+            }
+            else if (fileclass == "208207")
+            {
+                // Legacy Word, Excel and PowerPoint files share this header value.
+                return "DOC";
             }
             else if (fileclass == "7790")
             {
@@ -410,7 +415,7 @@ namespace SmartCampus
             }
             if (num > 1024) {
                 str = (num / 1024.0).ToString("F2") + "MB";
-                if (num / 1024.0 / 1024.0 > 1024) {
+                if (num / 1024.0 > 1024) {
                     str = (num / 1024.0 / 1024.0).ToString("F2") + "GB";
                 }
             }

@@ -178,9 +178,7 @@ namespace SmartCampus
                     break;
                 case 2:
                     showcontent1.Text = ((FriendList)item.Header).StudentNo;
-                    // For parents, the item header is cast to StackPanel here, not to FriendList
-                    // as elsewhere, and its Tag supplies the text.
-                    showcontent2.Text = " " + ((StackPanel)item.Header).Tag.ToString();
+                    showcontent2.Text = " " + ((FriendList)item.Header).UserId;
                     showcontent3.Text = "  " + ((FriendList)item.Header).ClassName;
                     break;
                 case 3:
@@ -226,6 +224,8 @@ namespace SmartCampus
             switch (contentgroup)
             {
                 case 0:
+                    this.teamname.Text = name;
+                    this.teamname.Tag = id;
                     NIM.Team.TeamAPI.QueryTeamMembersInfo(this.teamname.Tag.ToString(), delegate (string tid, int coutn, bool hasUinfo, NIM.Team.NIMTeamMemberInfo[] info)
                     {
                     });
@@ -398,8 +398,8 @@ namespace SmartCampus
 
             {
 
-                // A tile is created for every id in the collection on each call. Existing children
-                // of teamg are not removed first.
+                // The tiles are rebuilt from the whole collection on each call.
+                this.teamg.Children.Clear();
                 foreach (string member in this._memberCollection)
                 {
                     TextBlock memberText = new TextBlock();

@@ -316,9 +316,8 @@ namespace SmartCampus
             }
         }
         /// <summary>
-        /// School folders are nested: children come from childFolders of folders[manfolder]. On
-        /// recursion the child's index i is passed as manfolder, but it is still used to index the
-        /// top-level folders list.
+        /// School folders are nested: children come from childFolders of folders[manfolder], the
+        /// top-level folder, matched by pid at every depth.
         /// </summary>
         protected void SchoolCreateChildNode(int parentNode, SchoolYunPan schoolfold, TreeViewItem lbi2, int manfolder)
         {
@@ -330,7 +329,7 @@ namespace SmartCampus
                     lbi3.Header = schoolfold.data.folders[manfolder].childFolders[i].folderName;
                     lbi3.Tag = schoolfold.data.folders[manfolder].childFolders[i].id;
                     lbi2.Items.Add(lbi3);
-                    this.SchoolCreateChildNode(schoolfold.data.folders[manfolder].childFolders[i].id, schoolfold, lbi3, i);
+                    this.SchoolCreateChildNode(schoolfold.data.folders[manfolder].childFolders[i].id, schoolfold, lbi3, manfolder);
                 }
             }
         }

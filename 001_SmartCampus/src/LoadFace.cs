@@ -91,7 +91,7 @@ namespace SmartCampus
             {
 
                 // Reads the whole file into memory so the BitmapImage does not keep the file open.
-                BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open));
+                BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read));
                 FileInfo fileinf = new FileInfo(path);
                 byte[] buffer = reader.ReadBytes((int)fileinf.Length);
                 // The file is not closed if ReadBytes throws.

@@ -91,7 +91,7 @@ namespace SmartCampus
             {
                 _privatSchool = AccountManage.GetSchoolPrivate();
 
-                if (_privatSchool.status == 1 || _privatSchool != null)
+                if (_privatSchool != null && _privatSchool.status == 1)
                 {
                     InitSchoolPrivateid();
                     isupdate = upSoftinfo();
@@ -106,7 +106,9 @@ namespace SmartCampus
             }
             catch (System.Exception ex)
             {
-                UpdateSchool();
+                thread = new BackgroundWorker();
+                thread.DoWork += (o, ea) => UpdateSchool();
+                thread.RunWorkerAsync();
                 UserCue.Text = "网络异常!";
                 UserCue.Visibility = Visibility.Visible;
                 return false;
@@ -159,7 +161,7 @@ namespace SmartCampus
                     {
                         _privatSchool = AccountManage.GetSchoolPrivate();
 
-                        if (_privatSchool.status == 1 || _privatSchool != null)
+                        if (_privatSchool != null && _privatSchool.status == 1)
                         {
                             InitSchoolPrivateid();
                             isupdate = upSoftinfo();
@@ -184,7 +186,6 @@ namespace SmartCampus
                 }
                 catch (System.Exception ex)
                 {
-                    UpdateSchool();
                 }
                 Thread.Sleep(500);
             }

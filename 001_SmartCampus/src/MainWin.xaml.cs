@@ -276,6 +276,8 @@ namespace SmartCampus
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            if (_exitType != MainFormExitType.Close)
+                return;
             Hide(sender, e);
             e.Cancel = true;
         }
@@ -584,7 +586,7 @@ namespace SmartCampus
                         {
                             string sql = "select * from Parent where classId ='" + SqlQuote(tgl.data[i].group_id.ToString()) + "'";
                             SmartCampusModel.ParentList localParents = SQLiteConnect.GetParent(sql);
-                            ChatList.ParentListInit(this, teachClasses[i].className, i, localParents);
+                            ChatList.ParentListInit(this, tgl.data[i].group_name, i, localParents);
                         }
                     }
                 }
@@ -996,7 +998,7 @@ namespace SmartCampus
                 }
                 else
                 {
-                    return;
+                    continue;
                 }
                 record.isdownload = "0";
                 SQLiteConnect.fillChatMsgList(record);
@@ -1686,7 +1688,7 @@ namespace SmartCampus
                     {
                         useid[useidIndex++] = e.Message.Content.SenderId;
                         UserDefinition.UpdataFriend = true;
-                        if (completedWorkers == 3)
+                        if (completedWorkers >= 5)
                         {
                             RunBackgroundUpdates();
                         }
@@ -1817,8 +1819,9 @@ namespace SmartCampus
                     SQLiteConnect.fillStudentList(students, crl.data[i].classId.ToString());
                 }
 
-                for (int i = 0; i < classNum; i++)
+                for (int n = 0; n < classNum; n++)
                 {
+                    int i = classlist[n];
                     if (crl.data[i].classId == 0 || crl.data[i].schoolId.ToString() != UserLogin.schoolid)
                         continue;
                     SmartCampusModel.ParentList parents = AccountManage.GetParentList(crl.data[i].classId.ToString());
@@ -1827,12 +1830,13 @@ namespace SmartCampus
                         UserLogin.expersion = null;
                         continue;
                     }
-                    SQLiteConnect.fillParentList(parents, App.currentinfo.data.teachClass[i].classId.ToString());
+                    SQLiteConnect.fillParentList(parents, crl.data[i].classId.ToString());
                 }
                 _DynamicUpdate = false;
             }
             catch (Exception)
             {
+                _DynamicUpdate = false;
             }
         }
 
@@ -2219,7 +2223,8 @@ namespace SmartCampus
                 foreach (DataRow row in history.Rows)
                 {
                     string displayName;
-                    if (chatUsers.Contains(row[2].ToString()))
+                    string peerId = row[4].ToString() == UserLogin.nameid ? row[2].ToString() : row[4].ToString();
+                    if (chatUsers.Contains(peerId))
                         continue;
                     if (row[2].ToString() != UserLogin.nameid)
                     {
@@ -2249,8 +2254,8 @@ namespace SmartCampus
                             displayName = row[5].ToString();
                         }
                     }
-                    ChatList.SearchList(this, TvwSearchRecent, displayName, row[4].ToString(), row[8].ToString());
-                    chatUsers.Add(row[4].ToString());
+                    ChatList.SearchList(this, TvwSearchRecent, displayName, peerId, row[8].ToString());
+                    chatUsers.Add(peerId);
                 }
             }
             searchend = false;

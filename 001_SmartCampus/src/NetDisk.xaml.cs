@@ -1852,8 +1852,7 @@ namespace SmartCampus
                         conyun.guid = peryunfile.data.guid;
                         conyun.fileName = peryunfile.data.fileName;
                         conyun.fileSize = UserDefinition.dtUpLoad.Rows[x][3].ToString();
-                        // Convert.ToInt16 throws OverflowException for folder ids above 32767.
-                        conyun.folderID = Convert.ToInt16(UserDefinition.dtUpLoad.Rows[x][2]);
+                        conyun.folderID = Convert.ToInt32(UserDefinition.dtUpLoad.Rows[x][2]);
                         conyun.createTime = DateTime.Now;
                         conyun.upordown = 1;
                         conyun.type = 1;
@@ -1869,7 +1868,7 @@ namespace SmartCampus
                         }
                         dispatcherTimer.Stop();
                     }
-                    catch (WebException)
+                    catch (Exception)
                     {
                         System.Windows.Forms.MessageBox.Show("文件上传");
                     }

@@ -104,8 +104,8 @@ namespace SmartCampus.CustomControl
                 filesname = filesattr.filename.Text;
                 // An empty field means ID 0; non-numeric text or a value outside the Int16 range
                 // throws and is shown by the catch below.
-                folderid = filesattr.filesign2.Text == string.Empty ? 0 : Convert.ToInt16(filesattr.filesign2.Text);
-                folderpid = filesattr.filesign3.Text == string.Empty ? 0 : Convert.ToInt16(filesattr.filesign3.Text);
+                folderid = filesattr.filesign2.Text == string.Empty ? 0 : Convert.ToInt32(filesattr.filesign2.Text);
+                folderpid = filesattr.filesign3.Text == string.Empty ? 0 : Convert.ToInt32(filesattr.filesign3.Text);
                 // Only items with an empty GUID are opened by double click, so only folders
                 // navigate; files do nothing here.
                 if (fileguid == "")
@@ -133,8 +133,8 @@ namespace SmartCampus.CustomControl
             string fileguid = filesattr.filesign1.Text;
             this.fileguid = fileguid;
             filesname = filesattr.filename.Text;
-            folderid = filesattr.filesign2.Text == string.Empty ? 0 : Convert.ToInt16(filesattr.filesign2.Text);
-            folderpid = filesattr.filesign3.Text == string.Empty ? 0 : Convert.ToInt16(filesattr.filesign3.Text);
+            folderid = filesattr.filesign2.Text == string.Empty ? 0 : Convert.ToInt32(filesattr.filesign2.Text);
+            folderpid = filesattr.filesign3.Text == string.Empty ? 0 : Convert.ToInt32(filesattr.filesign3.Text);
             //文件和文件夹 右击
             if (e.RightButton == MouseButtonState.Pressed)
             {
