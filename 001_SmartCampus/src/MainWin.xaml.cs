@@ -1354,7 +1354,7 @@ namespace SmartCampus
         {
             for (int length = source.Length, i = 0; i < length; i++)
             {
-                if (isEmojiCharacter(source[i]))
+                if (!isEmojiCharacter(source[i]))
                 {
                     return true;
                 }

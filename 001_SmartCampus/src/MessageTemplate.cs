@@ -110,11 +110,10 @@ namespace SmartCampus
                     }
                     head.Tag = userid;
 
-                    // Index 1 of the returned array is used as the avatar address. Unlike the
-                    // other templates, this one has no null check on the array.
+                    // Index 1 of the returned array is used as the avatar address.
                     string[] userInfo = CommonInfo.lookUserInfo(te.send_userid);
 
-                    if (userInfo[1] != "" && userInfo[1] != null)
+                    if (userInfo != null && userInfo[1] != "" && userInfo[1] != null)
                     {
                         if (userInfo[1].Length > 20 && userInfo[1].Substring(0, 7) == "http://")
                         {
@@ -372,7 +371,7 @@ namespace SmartCampus
             for (int i = 0; i < len; i++)
             {
                 char codePoint = source[i];
-                if (isEmojiCharacter(codePoint))
+                if (!isEmojiCharacter(codePoint))
                 {
                     return true;
                 }
@@ -954,9 +953,9 @@ namespace SmartCampus
                             TalkAPI.RecallMessage(txt.Tag.ToString(), "撤回消息", (ResponseCode code, RecallNotification[] Notifications) =>
                             {
 
-                                // A result code of "508" is treated as the recall time limit being
+                                // A refused recall is taken as the recall time limit being
                                 // exceeded. The user is told the limit is 3 minutes.
-                                if (code.ToString() != "508")
+                                if (code == ResponseCode.kNIMResSuccess)
                                 {
 
                                     // The SDK callback runs off the UI thread, so visual-tree
@@ -1007,7 +1006,7 @@ namespace SmartCampus
                         int numsel = pp.Children.IndexOf(topsp);
                         TalkAPI.RecallMessage(chat.msgid.ToString(), "撤回消息", (ResponseCode code, RecallNotification[] Notifications) =>
                         {
-                            if (code.ToString() != "508")
+                            if (code == ResponseCode.kNIMResSuccess)
                             {
 
                                 Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -1048,7 +1047,7 @@ namespace SmartCampus
                     int numsel = pp.Children.IndexOf(topsp);
                     TalkAPI.RecallMessage(chat.msgid.ToString(), "撤回消息", (ResponseCode code, RecallNotification[] Notifications) =>
                     {
-                        if (code.ToString() != "508")
+                        if (code == ResponseCode.kNIMResSuccess)
                         {
 
                             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -1233,7 +1232,7 @@ namespace SmartCampus
         /// <param name="file"></param>
         /// <param name="txts"></param>
         /// <returns></returns>
-        public static string DownloadFile(string url, string name, string address, ProgressBar file, TextBlock txts)
+        public static string DownloadFile(string url, string name, string address, ProgressBar file, TextBlock txts, Action completed = null)
         {
 
             try
@@ -1251,9 +1250,12 @@ namespace SmartCampus
                     WebClient webclient = new WebClient();
                     webclient.DownloadFileCompleted += (object a, System.ComponentModel.AsyncCompletedEventArgs b) =>
                     {
-
+                        // A failed download keeps its last percentage and is not reported done.
+                        if (b.Error != null)
+                            return;
                         txts.Text = "已下载";
                         file.Foreground = new SolidColorBrush(Color.FromRgb(212, 217, 223));
+                        completed?.Invoke();
                     };
                     // LocalFileName strips path parts from the remote-supplied name before it is
                     // joined to the folder.
@@ -1719,7 +1721,6 @@ namespace SmartCampus
                             MessageBox.Show("该文件已不存在。");
                             return;
                         }
-                        DownloadFile(infos.url, fileName, UserDefinition.FilePath, file, txts);
                         if (bd.Name == "File")//判断是否为文件
                         {
                             txts.Text = "已下载";
@@ -1738,31 +1739,34 @@ namespace SmartCampus
                             txt2.Margin = new Thickness(0, 0, 95, 0);
                         }
 
-                        // The Chat in memory is marked downloaded only when the database update
-                        // reports one row changed.
-                        if (SQLiteConnect.UpdataFileDownload(chat.msgid, UserDefinition.FilePath + "\\" + fileName) == 1)
+                        // Once the download has completed, the Chat in memory is marked downloaded
+                        // only when the database update reports one row changed.
+                        DownloadFile(infos.url, fileName, UserDefinition.FilePath, file, txts, () =>
                         {
-                            ((Chat)(gd.Tag)).info = UserDefinition.FilePath + "\\" + fileName;
-                            ((Chat)(gd.Tag)).isdownload = "1";
-
-                            // In one-to-one chats, the sender gets a custom message saying the
-                            // file was received. MultiSync is off, so it is not synced to this
-                            // account's other devices.
-                            if (chat.session_type == "kNIMSessionTypeP2P")
+                            if (SQLiteConnect.UpdataFileDownload(chat.msgid, UserDefinition.FilePath + "\\" + fileName) == 1)
                             {
-                                CustomMessageDate date = new CustomMessageDate();
-                                date.FileName = "对方已成功接收了你发送的文件 [" + infos.name + "." + infos.ext + " ]。";
-                                FileCustomMessage msg = new FileCustomMessage();
-                                msg.MessageType = NIMMessageType.kNIMMessageTypeCustom;
-                                msg.ReceiverID = chat.send_userid;
-                                msg.MultiSync = false;
-                                msg.SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P;
-                                msg.CustomContent.Type = UserDefinition.TYPE_DownLoad;
-                                msg.CustomContent.Data = date;
-                                TalkAPI.SendMessage(msg, null);
-                                UserDefinition.WinTalk._downloadnotify = true;
+                                ((Chat)(gd.Tag)).info = UserDefinition.FilePath + "\\" + fileName;
+                                ((Chat)(gd.Tag)).isdownload = "1";
+
+                                // In one-to-one chats, the sender gets a custom message saying the
+                                // file was received. MultiSync is off, so it is not synced to this
+                                // account's other devices.
+                                if (chat.session_type == "kNIMSessionTypeP2P")
+                                {
+                                    CustomMessageDate date = new CustomMessageDate();
+                                    date.FileName = "对方已成功接收了你发送的文件 [" + infos.name + "." + infos.ext + " ]。";
+                                    FileCustomMessage msg = new FileCustomMessage();
+                                    msg.MessageType = NIMMessageType.kNIMMessageTypeCustom;
+                                    msg.ReceiverID = chat.send_userid;
+                                    msg.MultiSync = false;
+                                    msg.SessionType = NIM.Session.NIMSessionType.kNIMSessionTypeP2P;
+                                    msg.CustomContent.Type = UserDefinition.TYPE_DownLoad;
+                                    msg.CustomContent.Data = date;
+                                    TalkAPI.SendMessage(msg, null);
+                                    UserDefinition.WinTalk._downloadnotify = true;
+                                }
                             }
-                        }
+                        });
                     }
                     else
                     {
@@ -1822,8 +1826,7 @@ namespace SmartCampus
             {
                 Border bd = (Border)gd.Parent;
                
-                // For selfFile rows, border.Tag is a Chat with no '*' in its string form, so
-                // info_url has one element.
+                // For selfFile rows, border.Tag is a Chat; the file is the Chat's local path.
                 string[] info_url = bd.Tag.ToString().Split('*');
                 if (bd.Name == "File")
                 {
@@ -1836,9 +1839,9 @@ namespace SmartCampus
                 }
                 else
                 {
-                    if (File.Exists(info_url[0]))
+                    if (File.Exists(chat.info))
                     {
-                        ChooseFriends forwarfd = new ChooseFriends("Image", info_url[0]);
+                        ChooseFriends forwarfd = new ChooseFriends("Image", chat.info);
                         forwarfd.ShowDialog();
                     }
                     else
@@ -2731,9 +2734,8 @@ namespace SmartCampus
                                     }
                                     else
                                     {
-                                        // An unhandled message type ends the whole rebuild. The
-                                        // "查看更多" link is then not re-added.
-                                        return;
+                                        // An unhandled message type is skipped.
+                                        continue;
                                     }
 
                                     if (chat.sendorreceive == "receive")
@@ -2750,7 +2752,7 @@ namespace SmartCampus
                                                 spnl.Children.Insert(0, friendFile(chat.send_userid, chat));
                                                 break;
                                             case "kNIMMessageTypeCustom":
-                                                if (chat.info_url == null) return;
+                                                if (chat.info_url == null) continue;
                                                 spnl.Children.Insert(0, friendFile(chat.send_userid, chat));
                                                 break;
                                             case "kNIMMessageTypeNotification":
@@ -2770,7 +2772,7 @@ namespace SmartCampus
                                                 spnl.Children.Insert(0, selfImage(chat.send_userid, chat));
                                                 break;
                                             case "kNIMMessageTypeFile":
-                                                if (chat.info_url == null) return;
+                                                if (chat.info_url == null) continue;
                                                 spnl.Children.Insert(0, selfFile(false, chat.send_userid, chat));
                                                 break;
                                             case "kNIMMessageTypeCustom":

@@ -29,7 +29,7 @@ namespace SmartCampus
         /// This is shared by every NetDisk page. It holds the number of downloads finished in the
         /// current batch, which is also the list index of the next download thread to start.
         /// </summary>
-        private static int downloadnum = 0;
+        private int downloadnum = 0;
         MyYunPan myyunlist;
         MyYunPan sortyunfile;
         SchoolYunPan schooldisk;
@@ -537,12 +537,13 @@ namespace SmartCampus
         private void classselet_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The first selection change after construction is skipped because the constructor's
-            // addnum already drew the list. Every later change redraws from folder 0.
+            // addnum already drew the list. Every later change fetches the chosen class from folder 0.
             SelectedNum = CmbClassselet.SelectedIndex;
             if (!isFirst)
             {
                 isFirst = false;
-                InitClassPan(CmbClassselet.SelectedIndex, 0);
+                OwnnerClass = Convert.ToInt32(ClassCloud.data.classes[SelectedNum].classId);
+                addnum(0);
             }
             isFirst = false;
         }
@@ -674,7 +675,6 @@ namespace SmartCampus
                     addnum(Record[--n]);
                     oldid = Record[n];
                     oldpid = Record[n - 1];
-                    Record[n] = 0;
                 }
                 else if (n == 2)
                 {
@@ -1007,7 +1007,7 @@ namespace SmartCampus
 
         /// <summary>
         /// In modes 1 and 2, files are deleted in one batch from selectmodel, while a folder is
-        /// deleted alone after confirmation and the view returns to the root. Mode 3 deletes only
+        /// deleted alone after confirmation and the current folder is reloaded. Mode 3 deletes only
         /// the last selected row. Other modes do nothing.
         /// </summary>
         public void Deletefile_fun()
@@ -1033,7 +1033,7 @@ namespace SmartCampus
                         if (msgresult == MessageBoxResult.Yes)
                         {
                             AccountManage.ProDeleteFolder(selectfolderid);
-                            addnum(0);
+                            addnum(1000);
                         }
                         else
                         {
@@ -2023,16 +2023,19 @@ namespace SmartCampus
                         {
                             updatefilenum = _trandisk.FileTranUpdate.Items.Count;
                         }));
-                        if (_trandisk.FileTranDownLoad.Items.Count != 0)
+                        if (downloadnum < list.Count)
                         {
                             StartDown1(downloadnum);
                         }
-                        // With both lists empty the batch is over. The counter and the thread list
-                        // are reset so the next batch starts at index 0.
-                        if (downloadfilenum == 0 && updatefilenum == 0)
+                        else
                         {
+                            // This page's batch is over. The counter and the thread list are reset
+                            // so the next batch starts at index 0.
                             downloadnum = 0;
                             list.Clear();
+                        }
+                        if (downloadfilenum == 0 && updatefilenum == 0)
+                        {
                             BeginInvoke(new System.Action(() => UserDefinition.MainWindow.trans.Visibility = System.Windows.Visibility.Hidden));
                         }
                     };

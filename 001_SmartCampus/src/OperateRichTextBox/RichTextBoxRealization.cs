@@ -116,7 +116,7 @@ namespace SmartCampus.OperateRichTextBox
             AppendMsgRichTextBox(para, font, MessageContent);
             // AppendMessage may already have added a header. Any list it returns must be added
             // after that header so the header sits above it.
-            List listAppend = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para);
+            List listAppend = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para, TypeTime, time);
             if (listAppend != null)
             {
                 _rtbRecv.Document.Blocks.Add(listAppend);
@@ -130,7 +130,7 @@ namespace SmartCampus.OperateRichTextBox
         /// added to the document at once, and a new tagged List is returned for the caller to add.
         /// Every List at the end of the document needs a non-null Tag, or the comparison throws.
         /// </summary>
-        private static List AppendMessage(RichTextBox _rtbRecv, int FromUID, string ShowName, HeaderColor hColor, Paragraph para)
+        private static List AppendMessage(RichTextBox _rtbRecv, int FromUID, string ShowName, HeaderColor hColor, Paragraph para, ShowTime TypeTime = ShowTime.Current, string time = null)
         {
             /*判断最后一块是否来自同一个人的List元素*/
             bool isAppend = false;
@@ -158,7 +158,7 @@ namespace SmartCampus.OperateRichTextBox
             {
                 // The header goes in before the list is returned, so the caller's Add places the
                 // list directly under it.
-                _rtbRecv.Document.Blocks.Add(AddHeader(ShowName, hColor));
+                _rtbRecv.Document.Blocks.Add(AddHeader(ShowName, hColor, TypeTime, time));
                 ListItem li = new ListItem();
                 List list = new List(li);
                 list.Tag = FromUID;
@@ -188,13 +188,12 @@ namespace SmartCampus.OperateRichTextBox
             Paragraph para = new Paragraph();
             string temp = MessageContent;
             // Splits on bmpLeft/bmpRight pairs. Example, with L and R for the markers: "hiLk1Ryo"
-            // appends "hi", then the image stored under key "k1", then "yo". Each R must follow
-            // its L. If the first R comes before the first L, the Substring length is negative and
-            // the call throws.
+            // appends "hi", then the image stored under key "k1", then "yo". Each R is looked for
+            // after its L.
             while (true)
             {
                 int spos = temp.IndexOf(ProtocolFactory.bmpLeft);
-                int epos = temp.IndexOf(ProtocolFactory.bmpRight);
+                int epos = spos < 0 ? -1 : temp.IndexOf(ProtocolFactory.bmpRight, spos + ProtocolFactory.bmpLeft.Length);
                 if (spos >= 0 && epos >= 0)
                 {
                     string lstr = temp.Substring(0, spos);
@@ -217,7 +216,7 @@ namespace SmartCampus.OperateRichTextBox
                     break;
                 }
             }
-            List listAppend = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para);
+            List listAppend = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para, TypeTime, time);
             if (listAppend != null)
             {
                 _rtbRecv.Document.Blocks.Add(listAppend);
@@ -463,14 +462,16 @@ namespace SmartCampus.OperateRichTextBox
         /// <param name="_rtb"></param>
         public static void ReplaceReceiveRichTextBoxImage(RichTextBox _rtb)
         {
-            // Every control in LoadingImgList, from all windows, gets the bitmap read from
-            // "temp.jpg".
+            // Every control still waiting in LoadingImgList gets the bitmap read once from
+            // "temp.jpg"; the list is then released, so a later picture replaces only its own.
+            System.Drawing.Bitmap bitmap = OperateImage.OpenFileToBitmap("temp.jpg");
             foreach (ImageExtendControl image in LoadingImgList)
             {
                 ImageExtendControl ctr = image as ImageExtendControl;
-                ctr.Image = OperateImage.OpenFileToBitmap("temp.jpg");
+                ctr.Image = bitmap;
 
             }
+            LoadingImgList.Clear();
 
         }
 		
