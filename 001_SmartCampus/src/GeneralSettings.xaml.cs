@@ -144,9 +144,9 @@ namespace SmartCampus
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 path = dialog.SelectedPath;
+                // Cancelling the folder dialog keeps the shown path.
+                this.filepath.Text = path;
             }
-            // Cancelling the folder dialog leaves path empty, which clears the shown path.
-            this.filepath.Text = path;
         }
 
         private void save_Click(object sender, RoutedEventArgs e)

@@ -1916,6 +1916,7 @@ namespace SmartCampus
             tf.Width = Convert.ToDouble(FileTran.ActualWidth);
             tf.FileName = conyun.fileName;
             tf.FileSize = conyun.fileSize;
+            tf.Tag = conyun.localpath;
             tvwi.Header = tf;
             return tvwi;
         }

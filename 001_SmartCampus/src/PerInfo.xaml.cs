@@ -245,20 +245,26 @@ namespace SmartCampus
                     sex = "2";
                 }
                 // A picked photo is uploaded first, and the "face" field is sent only in that
-                // case.
+                // case. facepath keeps the picked file, so a later save uploads it again.
+                string face = null;
                 if (facepath != null)
                 {
-                    facepath = AccountManage.UploadFace(facepath);
-                    JObject jt1 = JObject.Parse(facepath);
+                    face = AccountManage.UploadFace(facepath);
+                    JObject jt1 = face == "" ? new JObject() : JObject.Parse(face);
                     if (jt1["data"] != null)
                     {
-                        facepath = jt1["data"].ToString();
+                        face = jt1["data"].ToString();
                         // Trims 6 characters from the front and 4 from the end of the returned
                         // data string. For example, 20 characters become 10.
-                        facepath = facepath.Substring(6);
-                        facepath = facepath.Substring(0,facepath.Length-4);
+                        face = face.Substring(6);
+                        face = face.Substring(0,face.Length-4);
                     }
-                    para.Add("face", facepath);
+                    else
+                    {
+                        MessageBox.Show("头像上传失败!");
+                        return;
+                    }
+                    para.Add("face", face);
                 }
                 para.Add("user_id", UserLogin.nameid);
                 para.Add("name", this.pername.Text);
@@ -273,9 +279,9 @@ namespace SmartCampus
                     UserLogin.name = this.pername.Text;
                     
                     UserLogin.sex = Convert.ToInt32(sex);
-                    if (facepath != null)
+                    if (face != null)
                     {
-                        UserLogin.headerurl = facepath;
+                        UserLogin.headerurl = face;
                         // The cache file name is the part of the URL after the last '/'. It is
                         // downloaded only if it is not already in directPath.
                         imagename = UserLogin.headerurl.Substring(UserLogin.headerurl.LastIndexOf("/") + 1);
@@ -283,7 +289,7 @@ namespace SmartCampus
                         {
                             AccountManage.GetHeadImage(UserLogin.headerurl, imagename, EncrytAnddecryt.MD5Encrypt(UserLogin.nameid));
                         }
-                        UserLogin.headerurl = facepath;
+                        UserLogin.headerurl = face;
                     }
                     MessageBox.Show("修改成功!");
                 }

@@ -160,6 +160,7 @@ namespace SmartCampus
             }
             catch (Exception ex)
             {
+                WriteLog.WriteError(ex.ToString());
                 return null;
             }
         }

@@ -47,148 +47,150 @@ namespace SmartCampus
         {
             try
             {
-                // The callback may run off the UI thread. ContactListInit marshals its UI work
-                // through the list's dispatcher, but the shared lists and tables are changed right
-                // here.
+                // The callback may run off the UI thread, so the shared lists and tables are
+                // changed on the UI thread.
                 SessionAPI.QueryAllRecentSession(delegate(int res_code, SesssionInfoList list)
                 {
-                    //防止会话列表为空导致出错
-                    if (list == null || list.SessionList == null)
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        ContactListInit(UserDefinition.MainWindow, UserDefinition.chatcontact, UserLogin.nameid, "文件助手");
-                    }
-                    else
-                    {
-                        foreach (SessionInfo info in list.SessionList)
+                        //防止会话列表为空导致出错
+                        if (list == null || list.SessionList == null)
                         {
-                            _sessions.Add(info);
-                            // The team and name card callbacks write into this same object later,
-                            // possibly after it has been added to the lists below.
-                            Chat RecentSession = new Chat();
-                            if (info.SessionType == NIMSessionType.kNIMSessionTypeTeam)
+                            ContactListInit(UserDefinition.MainWindow, UserDefinition.chatcontact, UserLogin.nameid, "文件助手");
+                        }
+                        else
+                        {
+                            foreach (SessionInfo info in list.SessionList)
                             {
-                                NIM.Team.TeamAPI.QueryCachedTeamInfo(info.Id, (id, teaminfo) =>
+                                _sessions.Add(info);
+                                // The team and name card callbacks write into this same object later,
+                                // possibly after it has been added to the lists below.
+                                Chat RecentSession = new Chat();
+                                if (info.SessionType == NIMSessionType.kNIMSessionTypeTeam)
                                 {
-                                    RecentSession.send_name = teaminfo.Name;
-                                    RecentSession.headimage = teaminfo.TeamIcon;
-                                });
-                            }
-                            else
-                            {
-                                Application.Current.Dispatcher.Invoke(new Action(() =>
-                                {
-                                    List<string> useridlist = new List<string>();
-                                    useridlist.Add(info.Id);
-                                    NIM.User.UserAPI.QueryUserNameCardOnline(useridlist, delegate(UserNameCard[] ret)
+                                    NIM.Team.TeamAPI.QueryCachedTeamInfo(info.Id, (id, teaminfo) =>
                                     {
-                                        if (ret == null || !ret.Any())
-                                        {
-                                            return;
-                                        }
-                                        RecentSession.send_name = ret[0].NickName;
-                                        RecentSession.headimage = ret[0].IconUrl;
+                                        RecentSession.send_name = teaminfo.Name;
+                                        RecentSession.headimage = teaminfo.TeamIcon;
                                     });
-                                }), null);
-                                
-                            }
-                            bool send_exist = false;
-                            RecentSession.send_userid = info.Id;
-                            RecentSession.infotime = info.Timetag;
-                            RecentSession.infotype = info.MsgType.ToString();
-                            RecentSession.session_type = info.SessionType.ToString();
-                            if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeText)
-                            {
-                                RecentSession.info = info.Content;
-                            }
-                            else if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeImage)
-                            {
-                                RecentSession.info = "[图片]";
-                            }
-                            else if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeFile)
-                            {
-                                // The content of a file message is JSON, and its "name" field is
-                                // shown as the preview text.
-                                JObject tempBody = JObject.Parse(info.Content);
-                                RecentSession.info = tempBody["name"].ToString();
-                            }
-                            else if (info.MsgType != NIM.NIMMessageType.kNIMMessageTypeCustom)
-                            {
-                                RecentSession.info = "";
-                            }
-                            _sessionsCollection.Add(RecentSession);
-
-                            if (info.SessionType == NIMSessionType.kNIMSessionTypeP2P)
-                            {
-                                // The name card lookup above is asynchronous, so send_name is
-                                // usually still empty here. In that case the local user info is
-                                // the fallback.
-                                if (RecentSession.send_name == "" || RecentSession.send_name == null)
+                                }
+                                else
                                 {
-                                    string[] UserInfo = CommonInfo.lookUserInfo(info.Id);
-                                    if (UserInfo == null || UserInfo[0] == null)
+                                    Application.Current.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        RecentSession.send_name = "陌生人";
-                                        // An unknown peer is skipped before it reaches chatcontact
-                                        // or ressioner, although it stays in _sessionsCollection
-                                        // and _sessions.
+                                        List<string> useridlist = new List<string>();
+                                        useridlist.Add(info.Id);
+                                        NIM.User.UserAPI.QueryUserNameCardOnline(useridlist, delegate(UserNameCard[] ret)
+                                        {
+                                            if (ret == null || !ret.Any())
+                                            {
+                                                return;
+                                            }
+                                            RecentSession.send_name = ret[0].NickName;
+                                            RecentSession.headimage = ret[0].IconUrl;
+                                        });
+                                    }), null);
+                                
+                                }
+                                bool send_exist = false;
+                                RecentSession.send_userid = info.Id;
+                                RecentSession.infotime = info.Timetag;
+                                RecentSession.infotype = info.MsgType.ToString();
+                                RecentSession.session_type = info.SessionType.ToString();
+                                if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeText)
+                                {
+                                    RecentSession.info = info.Content;
+                                }
+                                else if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeImage)
+                                {
+                                    RecentSession.info = "[图片]";
+                                }
+                                else if (info.MsgType == NIM.NIMMessageType.kNIMMessageTypeFile)
+                                {
+                                    // The content of a file message is JSON, and its "name" field is
+                                    // shown as the preview text.
+                                    JObject tempBody = JObject.Parse(info.Content);
+                                    RecentSession.info = tempBody["name"].ToString();
+                                }
+                                else if (info.MsgType != NIM.NIMMessageType.kNIMMessageTypeCustom)
+                                {
+                                    RecentSession.info = "";
+                                }
+                                _sessionsCollection.Add(RecentSession);
+
+                                if (info.SessionType == NIMSessionType.kNIMSessionTypeP2P)
+                                {
+                                    // The name card lookup above is asynchronous, so send_name is
+                                    // usually still empty here. In that case the local user info is
+                                    // the fallback.
+                                    if (RecentSession.send_name == "" || RecentSession.send_name == null)
+                                    {
+                                        string[] UserInfo = CommonInfo.lookUserInfo(info.Id);
+                                        if (UserInfo == null || UserInfo[0] == null)
+                                        {
+                                            RecentSession.send_name = "陌生人";
+                                            // An unknown peer is skipped before it reaches chatcontact
+                                            // or ressioner, although it stays in _sessionsCollection
+                                            // and _sessions.
+                                            continue;
+                                        }
+                                        RecentSession.send_name = UserInfo[0];
+                                        RecentSession.headimage = UserInfo[1];
+                                    }
+                                    // Single quotes in the id are doubled so the id stays a literal
+                                    // inside the DataTable filter expression. A null id is matched as
+                                    // an empty string.
+                                    DataRow[] finduser = UserDefinition.ressioner.Select("ContactsUserid='" + (RecentSession.send_userid ?? "").Replace("'", "''") + "'");
+                                    if (finduser.Length != 0)
+                                    {
+                                        int index = UserDefinition.ressioner.Rows.IndexOf(finduser[0]);
+                                        UserDefinition.ressioner.Rows[index]["infotime"] = info.Timetag;
+                                        UserDefinition.ressioner.Rows[index]["info"] = info.Content;
+                                        UserDefinition.ressioner.Rows[index]["infotype"] = info.MsgType.ToString();
+                                        // This assumes chatcontact and ressioner hold the same
+                                        // contacts at the same positions, because the row index found
+                                        // in the table is reused as the list index. The old Chat at
+                                        // that index is replaced instead of a duplicate being
+                                        // appended.
+                                        UserDefinition.chatcontact.RemoveAt(index);
+                                        UserDefinition.chatcontact.Insert(index, RecentSession);
+                                        send_exist = true;
+                                    }
+                                }
+                                else
+                                {
+                                    DataRow[] findrow = UserDefinition.AllTeam.Select("group_id='" + (RecentSession.send_userid ?? "").Replace("'", "''") + "'");
+                                    if (findrow.Length != 0)
+                                    {
+                                        int i = UserDefinition.AllTeam.Rows.IndexOf(findrow[0]);
+                                        RecentSession.send_name = UserDefinition.AllTeam.Rows[i]["group_name"].ToString();
+                                    }
+                                    if (RecentSession.send_name == "" || RecentSession.send_name == null)
+                                    {
                                         continue;
                                     }
-                                    RecentSession.send_name = UserInfo[0];
-                                    RecentSession.headimage = UserInfo[1];
-                                }
-                                // Single quotes in the id are doubled so the id stays a literal
-                                // inside the DataTable filter expression. A null id is matched as
-                                // an empty string.
-                                DataRow[] finduser = UserDefinition.ressioner.Select("ContactsUserid='" + (RecentSession.send_userid ?? "").Replace("'", "''") + "'");
-                                if (finduser.Length != 0)
-                                {
-                                    int index = UserDefinition.ressioner.Rows.IndexOf(finduser[0]);
-                                    UserDefinition.ressioner.Rows[index]["infotime"] = info.Timetag;
-                                    UserDefinition.ressioner.Rows[index]["info"] = info.Content;
-                                    UserDefinition.ressioner.Rows[index]["infotype"] = info.MsgType.ToString();
-                                    // This assumes chatcontact and ressioner hold the same
-                                    // contacts at the same positions, because the row index found
-                                    // in the table is reused as the list index. The old Chat at
-                                    // that index is replaced instead of a duplicate being
-                                    // appended.
-                                    UserDefinition.chatcontact.RemoveAt(index);
-                                    UserDefinition.chatcontact.Insert(index, RecentSession);
+                                    // A team session is never appended to chatcontact or ressioner by
+                                    // this loop. One without a resolvable name is skipped entirely.
                                     send_exist = true;
                                 }
-                            }
-                            else
-                            {
-                                DataRow[] findrow = UserDefinition.AllTeam.Select("group_id='" + (RecentSession.send_userid ?? "").Replace("'", "''") + "'");
-                                if (findrow.Length != 0)
+                                if (!send_exist)
                                 {
-                                    int i = UserDefinition.AllTeam.Rows.IndexOf(findrow[0]);
-                                    RecentSession.send_name = UserDefinition.AllTeam.Rows[i]["group_name"].ToString();
+                                    UserDefinition.chatcontact.Add(RecentSession);
+                                    SQLiteConnect.fillChatList(RecentSession);
+                                    DataRow myrow = UserDefinition.ressioner.NewRow();
+                                    myrow["ContactsUserid"] = RecentSession.send_userid;
+                                    myrow["name"] = RecentSession.send_name;
+                                    myrow["infotime"] = RecentSession.infotime;
+                                    myrow["info"] = RecentSession.info;
+                                    myrow["infotype"] = RecentSession.infotype;
+                                    myrow["headimage"] = RecentSession.headimage;
+                                    myrow["session_type"] = RecentSession.session_type;
+                                    UserDefinition.ressioner.Rows.Add(myrow);
                                 }
-                                if (RecentSession.send_name == "" || RecentSession.send_name == null)
-                                {
-                                    continue;
-                                }
-                                // A team session is never appended to chatcontact or ressioner by
-                                // this loop. One without a resolvable name is skipped entirely.
-                                send_exist = true;
                             }
-                            if (!send_exist)
-                            {
-                                UserDefinition.chatcontact.Add(RecentSession);
-                                SQLiteConnect.fillChatList(RecentSession);
-                                DataRow myrow = UserDefinition.ressioner.NewRow();
-                                myrow["ContactsUserid"] = RecentSession.send_userid;
-                                myrow["name"] = RecentSession.send_name;
-                                myrow["infotime"] = RecentSession.infotime;
-                                myrow["info"] = RecentSession.info;
-                                myrow["infotype"] = RecentSession.infotype;
-                                myrow["headimage"] = RecentSession.headimage;
-                                myrow["session_type"] = RecentSession.session_type;
-                                UserDefinition.ressioner.Rows.Add(myrow);
-                            }
+                            ContactListInit(UserDefinition.MainWindow, UserDefinition.chatcontact, UserLogin.nameid, "文件助手");
                         }
-                        ContactListInit(UserDefinition.MainWindow, UserDefinition.chatcontact, UserLogin.nameid, "文件助手");
-                    }
+                    }));
                  });
             }
             catch (System.Exception ex)
@@ -287,10 +289,8 @@ namespace SmartCampus
                             {
                                 Chat.UserName = Chatnum[i].send_name;
                                 // Only http and pack avatar URIs are loaded. Anything else gets
-                                // the default header icon. A non-empty value shorter than 7
-                                // characters throws, and the outer catch then ends building of the
-                                // remaining items.
-                                if (!string.IsNullOrEmpty(Chatnum[i].headimage) && (Chatnum[i].headimage.Substring(0, 7) == "http://" || Chatnum[i].headimage.Substring(0, 7) == "pack://"))
+                                // the default header icon.
+                                if (!string.IsNullOrEmpty(Chatnum[i].headimage) && (Chatnum[i].headimage.StartsWith("http://") || Chatnum[i].headimage.StartsWith("pack://")))
                                     Chat.UserIco = new BitmapImage(new Uri(Chatnum[i].headimage));
                                 else
                                     Chat.UserIco = new BitmapImage(new Uri("pack://application:,,,/uiresources/SysImage/header.ico"));
@@ -299,10 +299,13 @@ namespace SmartCampus
                         else if (Chatnum[i].session_type == "kNIMSessionTypeTeam")
                         {
                             // The pause gives the cached-team callback time to assign the name and
-                            // icon. If it has not run yet, both stay null and the default team
-                            // icon is used. The null values are then also written back to Chatnum
-                            // and the local store.
+                            // icon. If it has not run yet, the stored name and icon are kept.
                             Thread.Sleep(200);
+                            if (teamname == null)
+                            {
+                                teamname = Chatnum[i].send_name;
+                                teamface = Chatnum[i].headimage;
+                            }
                             Chat.UserName = teamname;
                             if (!string.IsNullOrEmpty(teamface))
                                 Chat.UserIco = new BitmapImage(new Uri(teamface));

@@ -119,6 +119,7 @@ namespace SmartCampus
             // downsign gets one slot per folder, and u is only ever incremented. A second call to
             // this method with a larger folder list can therefore index past the end of the array.
             downsign = new int[myyunlist.data.personalPanTab.personPan.folderList.Count];
+            level = new int[myyunlist.data.personalPanTab.personPan.folderList.Count];
             for (int i = 0; i < myyunlist.data.personalPanTab.personPan.folderList.Count; i++)
             {
                 // Only folders whose pid equals beginnum (0) are placed at the top level. Every
@@ -126,9 +127,8 @@ namespace SmartCampus
                 if (myyunlist.data.personalPanTab.personPan.folderList[i].pid == beginnum)
                 {
                     num = beginnum;
-                    // level has 10 slots and num keeps growing through CreateChildNode without
-                    // being reset per branch. More than ten folders in total throw
-                    // IndexOutOfRangeException.
+                    // level has a slot per folder; num restarts for each top-level folder and grows
+                    // through CreateChildNode over its descendants.
                     level[num++] = beginnum;
                     TreeViewItem rt = new TreeViewItem();
                     rt = GenerateFolder(1,i);
@@ -307,9 +307,8 @@ namespace SmartCampus
                 sip.filename.Text = schooldisk.data.schoolPanTab.schoolPan.folderList[num].folderName;
                 lbi.Header = schooldisk.data.schoolPanTab.schoolPan.folderList[num].id;
             }
-            // Folders and files both end up with a SendFileItem header. The StackPanel check in
-            // send_Click therefore never recognises a folder, so a selected folder still passes as
-            // a file with empty fields.
+            // Folders and files both end up with a SendFileItem header. A folder's filesign3.Tag
+            // stays null, which is how send_Click recognises it.
             lbi.Header = sip;
             return lbi;
         }
@@ -326,10 +325,10 @@ namespace SmartCampus
                     sip.filesign3.Tag = myyunlist.data.personalPanTab.personPan.fileList[sign].folderID.ToString();
                     sip.filesign3.Text = myyunlist.data.personalPanTab.personPan.fileList[sign].fileUrl;
                     sip.filename.Text = myyunlist.data.personalPanTab.personPan.fileList[sign].fileName;
-                    // The extension starts after the first dot, so "a.b.docx" gives "b.docx". A
-                    // name with no dot gives the whole lowercased name, because IndexOf returns -1
-                    // and -1 + 1 is 0.
-                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.IndexOf(".") + 1).ToLower();
+                    // The extension starts after the last dot, so "a.b.docx" gives "docx". A
+                    // name with no dot gives the whole lowercased name, because LastIndexOf returns
+                    // -1 and -1 + 1 is 0.
+                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.LastIndexOf(".") + 1).ToLower();
                     sip.simage.Source = new BitmapImage(new Uri(CommonInfo.FileTypeImage(filetypesign)));
                     // N4 formats with group separators and four decimals, for example 1234.5
                     // becomes "1,234.5000". School files use plain ToString instead.
@@ -344,7 +343,7 @@ namespace SmartCampus
                     sip.filesign3.Tag = myyunlist.data.publicPanTab.classPanList[classyunselect].fileList[sign].folderID.ToString();
                     sip.filesign3.Text = myyunlist.data.publicPanTab.classPanList[classyunselect].fileList[sign].fileUrl;
                     sip.filename.Text = myyunlist.data.publicPanTab.classPanList[classyunselect].fileList[sign].fileName;
-                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.IndexOf(".") + 1).ToLower();
+                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.LastIndexOf(".") + 1).ToLower();
                     
                     sip.simage.Source = new BitmapImage(new Uri(CommonInfo.FileTypeImage(filetypesign)));
                     sip.filesize.Text = String.Format("{0:N4}", myyunlist.data.publicPanTab.classPanList[classyunselect].fileList[sign].fileSize);
@@ -358,7 +357,7 @@ namespace SmartCampus
                     sip.filesign3.Tag = schooldisk.data.schoolPanTab.schoolPan.fileList[sign].folderID.ToString();
                     sip.filesign3.Text = schooldisk.data.schoolPanTab.schoolPan.fileList[sign].fileUrl;
                     sip.filename.Text = schooldisk.data.schoolPanTab.schoolPan.fileList[sign].fileName;
-                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.IndexOf(".") + 1).ToLower();
+                    filetypesign = sip.filename.Text.Substring(sip.filename.Text.LastIndexOf(".") + 1).ToLower();
                     
                     sip.simage.Source = new BitmapImage(new Uri(CommonInfo.FileTypeImage(filetypesign)));
                     sip.filesize.Text = schooldisk.data.schoolPanTab.schoolPan.fileList[sign].fileSize.ToString();
@@ -397,7 +396,7 @@ namespace SmartCampus
                 }
                 if (seletelbi != null)
                 {
-                    if (seletelbi.Header is StackPanel)
+                    if (seletelbi.Header is StackPanel || ((SendFileItem)seletelbi.Header).filesign3.Tag == null)
                     {
                         return;
                     }

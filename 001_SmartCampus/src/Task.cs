@@ -54,9 +54,8 @@ namespace SmartCampus
                     if (dColumn.Header.ToString().Equals("taskName"))
                     {
                         // The taskName column fills whatever width the other columns leave: 180 is
-                        // kept for them. For a list 600 wide, taskName gets 420. Below 180, the
-                        // width would be negative.
-                        dColumn.Width = _taskAgentToday.ActualWidth - 180;
+                        // kept for them. For a list 600 wide, taskName gets 420. Below 180 it gets 0.
+                        dColumn.Width = Math.Max(0, _taskAgentToday.ActualWidth - 180);
                         return;
                     }            
                 }
@@ -79,7 +78,7 @@ namespace SmartCampus
                     {
                         // Here 140 is kept for the other columns. For a list 500 wide, Name gets
                         // 360.
-                        dColumn.Width = _taskHistoryAgency.ActualWidth - 140;
+                        dColumn.Width = Math.Max(0, _taskHistoryAgency.ActualWidth - 140);
                         return;
                     }
                 }
@@ -136,10 +135,10 @@ namespace SmartCampus
                     _taskAgentToday.DataContext = _taskmodel1.data.dataList;
                     //界面更新
                     UserDefinition.MainWindow.txtAgentToday.Text = _taskmodel1.data.recordCount.ToString();
-                    // TodayAgency is 0 on the first load, so the tasks image is not swapped then.
+                    // TodayAgency is -1 before the first load, so the tasks image is not swapped then.
                     // After that, it changes only when the new count is higher than the last one
                     // seen. With a last count of 3 and a new one of 5, the image changes.
-                    if (UserDefinition.TodayAgency != 0)
+                    if (UserDefinition.TodayAgency != -1)
                     {
                         if (_taskmodel1.data.recordCount > UserDefinition.TodayAgency)
                         {
@@ -164,8 +163,9 @@ namespace SmartCampus
 
                 })));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WriteLog.WriteError(ex.ToString());
             }
         }
 
@@ -216,8 +216,8 @@ namespace SmartCampus
                 UserDefinition.MainWindow.txtHistoryAgency.Text = _taskmodel2.data.recordCount.ToString();
                 if (_taskmodel1 != null)
                 {
-                    // This total has no 999 cap. The capped total is set by the pending-task load.
-                    UserDefinition.MainWindow.txtTotalTask.Text = (_taskmodel1.data.recordCount + _taskmodel2.data.recordCount).ToString();
+                    // The total is capped at 999, as in the pending-task load.
+                    UserDefinition.MainWindow.txtTotalTask.Text = Math.Min(999, _taskmodel1.data.recordCount + _taskmodel2.data.recordCount).ToString();
                 }        
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace SmartCampus
     public class TeamList
     {
         /// <summary>
-        /// Holds the members of the team opened most recently; _memberCollection is cleared each
+        /// Holds the members of the team opened most recently; _memberCollection is a new set each
         /// time a team is opened.
         /// </summary>
         private readonly InvokeActionWrapper _actionWrapper = new InvokeActionWrapper();
@@ -126,7 +126,7 @@ namespace SmartCampus
                      
                 });
                 ContactsInfo stucontentinfo = new ContactsInfo(0, _treeViewItem);
-                _memberCollection.Clear();
+                HashSet<string> members = _memberCollection = new HashSet<string>();
 
                 // Members whose Type is kNIMTeamUserTypeLocalWaitAccept are left out; the HashSet
                 // keeps each account only once.
@@ -139,13 +139,13 @@ namespace SmartCampus
 
                              if (membersInfo.Type != NIMTeamUserType.kNIMTeamUserTypeLocalWaitAccept)
                              {
-                                 _memberCollection.Add(membersInfo.AccountId);
+                                 members.Add(membersInfo.AccountId);
 
                                  _teamMmebers[membersInfo.AccountId] = membersInfo;
                              }
 
                          }
-                         UpdateTreeView(stucontentinfo, _memberCollection);
+                         UpdateTreeView(stucontentinfo, members);
                      }
                  });
 

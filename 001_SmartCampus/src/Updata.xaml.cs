@@ -68,6 +68,13 @@ namespace SmartCampus
         }
         void webClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            // A failed or cut-off download is reported and its installer is not started.
+            if (e.Error != null)
+            {
+                System.Windows.Forms.MessageBox.Show(e.Error.Message);
+                this.Close();
+                return;
+            }
             this.Txtpgs.Text = "慧校园，软件更新完成。";
             this.Close();
             System.Diagnostics.Process.Start(headpath+ @"\SmartCampusSetup.exe");

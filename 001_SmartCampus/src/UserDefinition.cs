@@ -58,7 +58,7 @@ namespace SmartCampus
 
         public static TaskModel AgentToday;
         public static TaskModel HistoryAgency;
-        public static int TodayAgency;
+        public static int TodayAgency = -1;
 
         #region 托盘与定时器（Application_Init.Initial 创建）
         public static DispatcherTimer timer_Notify;

@@ -96,7 +96,7 @@ namespace SmartCampus.ClassInfo
             System.Windows.Controls.Grid.SetRow(SenderText, 0);
             grid1.Children.Add(MessageText);
             System.Windows.Controls.Grid.SetRow(MessageText, 1);
-            BlockUIContainer b = new BlockUIContainer(grid1);
+            thisWindow.messageinfo.Children.Add(grid1);
         }
         /// <summary>
         /// Message is turned into a Uri, so it must be an absolute URI; a relative path makes the
@@ -133,7 +133,7 @@ namespace SmartCampus.ClassInfo
             grid1.Children.Add(image1);
             System.Windows.Controls.Grid.SetRow(image1, 1);
 
-            BlockUIContainer b = new BlockUIContainer(grid1);
+            thisWindow.messageinfo.Children.Add(grid1);
         }
         /// <summary>
         /// Builds a four-row entry: sender and time, file name, size, and a download label in rows
@@ -183,7 +183,7 @@ namespace SmartCampus.ClassInfo
             System.Windows.Controls.Grid.SetRow(FileSizeText, 2);
             grid1.Children.Add(FileDownloadText);
             System.Windows.Controls.Grid.SetRow(FileDownloadText, 3);
-            BlockUIContainer b = new BlockUIContainer(grid1);
+            thisWindow.messageinfo.Children.Add(grid1);
         }
 
         static string newfilename = "";

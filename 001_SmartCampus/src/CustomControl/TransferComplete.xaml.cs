@@ -63,9 +63,8 @@ namespace SmartCampus.CustomControl
                 // stores the raw string. Parsing uses the current culture, throws FormatException
                 // on unreadable text, and turns null into DateTime.MinValue.
                 DateTime ntfTranTime = Convert.ToDateTime(value);
-                // hh is the 12-hour clock and the format has no AM/PM part, so 14:05 and 02:05
-                // look the same. "/" is the culture's date separator.
-                SetValue(TranTimeProperty, ntfTranTime.ToString("yyyy/MM/dd hh:mm")); }
+                // HH is the 24-hour clock. "/" is the culture's date separator.
+                SetValue(TranTimeProperty, ntfTranTime.ToString("yyyy/MM/dd HH:mm")); }
         }
 
         public string TranType

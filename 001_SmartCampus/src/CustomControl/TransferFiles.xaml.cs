@@ -125,9 +125,9 @@ namespace SmartCampus.CustomControl
         /// <param name="e"></param>
         private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Starts the shell with a fixed folder argument that has nothing to do with FileName,
-            // so the link opens the same place for every transfer.
-            Process.Start("ExpLore", @"C:\window");//打开资源管理器！
+            // Tag holds the transferred file's local path; Explorer opens its folder with the file
+            // selected.
+            Process.Start("Explorer.exe", "/select,\"" + Tag + "\"");//打开资源管理器！
             
         }
     }
