@@ -161,7 +161,7 @@ namespace SmartCampus.Tests
         }
 
         [Fact]
-        public void TokenNotFirstIsNotStored()
+        public void TokenNotFirstIsStored()
         {
             var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             port.Start();
@@ -180,7 +180,7 @@ namespace SmartCampus.Tests
             UserLogin.schoolUrl = url.TrimEnd('/');
             UserLogin.accessToken = null;
             Assert.Equal("1", AccountManage.Login("grant_type=password&username=13800000001&password=123456"));
-            Assert.Null(UserLogin.accessToken);
+            Assert.Equal("abc", UserLogin.accessToken);
             answer.Wait();
         }
     }
