@@ -99,6 +99,10 @@ namespace SmartCampus
                 }
                 else
                 {
+                    // No list yet: keep asking in the background, as after an error.
+                    thread = new BackgroundWorker();
+                    thread.DoWork += (o, ea) => UpdateSchool();
+                    thread.RunWorkerAsync();
                     UserCue.Text = "网络异常!";
                     UserCue.Visibility = Visibility.Visible;
                     return false;
