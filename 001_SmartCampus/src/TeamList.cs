@@ -25,17 +25,12 @@ namespace SmartCampus
     /// </summary>
     public class TeamList
     {
-        /// <summary>
-        /// Holds the members of the team opened most recently; _memberCollection is a new set each
-        /// time a team is opened.
-        /// </summary>
         private readonly InvokeActionWrapper _actionWrapper = new InvokeActionWrapper();
         TreeView _teamListView = null;
         private string _teamId;
         /// <summary>
         ///  群信息
         /// </summary>
-       private HashSet<string> _memberCollection = new HashSet<string>(); //群成员列表
         private Dictionary<string, NIMTeamMemberInfo> _teamMmebers = new Dictionary<string, NIMTeamMemberInfo>();
         
         /// <summary>
@@ -126,7 +121,8 @@ namespace SmartCampus
                      
                 });
                 ContactsInfo stucontentinfo = new ContactsInfo(0, _treeViewItem);
-                HashSet<string> members = _memberCollection = new HashSet<string>();
+                // Each opened team gets its own member set (群成员列表), filled by its own callback.
+                HashSet<string> members = new HashSet<string>();
 
                 // Members whose Type is kNIMTeamUserTypeLocalWaitAccept are left out; the HashSet
                 // keeps each account only once.
