@@ -18,7 +18,7 @@ namespace SmartCampusAPI
         /// </summary>
         public static string http
         {
-            get { return ConfigReader.GetHttpUrl(); ; }
+            get { return ConfigReader.GetHttpUrl(); }
           
         }
         
@@ -163,9 +163,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string GetPerYunPan()
         {
-            // Namespace-qualified call to the same HttpHelper used elsewhere, so the behaviour
-            // matches the unqualified calls.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.GetYunPan);
+            return HttpHelper.SendGet(httpurl + CampusApi.GetYunPan);
         }
 
         /// <summary>
@@ -193,7 +191,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostDeleteFile(string fileGuid)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.DeleteFile, fileGuid);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.DeleteFile, fileGuid);
         }
 
         /// <summary>
@@ -205,7 +203,7 @@ namespace SmartCampusAPI
         {
             // fileids must already be a complete query fragment, such as "ids=1,2", because only
             // "?" is inserted before it.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.ProDelete + "?" + fileids);
+            return HttpHelper.SendGet(httpurl + CampusApi.ProDelete + "?" + fileids);
         }
         /// <summary>
         /// 资料提交接口
@@ -214,7 +212,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostPostFileTo(string fileGuid)
         {
-            return SmartCampusCommon.HttpHelper.SendPost(httpurl + CampusApi.PostFileTo, fileGuid);
+            return HttpHelper.SendPost(httpurl + CampusApi.PostFileTo, fileGuid);
         }
         /// <summary>
         /// 文件
@@ -223,7 +221,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostUploadFileText(string fileGuid)
         {
-            return SmartCampusCommon.HttpHelper.SendPost(httpurl + CampusApi.UploadFileText, fileGuid);
+            return HttpHelper.SendPost(httpurl + CampusApi.UploadFileText, fileGuid);
         }
         /// <summary>
         /// 预览
@@ -235,7 +233,7 @@ namespace SmartCampusAPI
         {
             // fileGuid and schoolid are appended directly after the path, with no "?" or separator
             // added, so the caller's values must carry any needed delimiters.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.Change2Swf +fileGuid + schoolid);
+            return HttpHelper.SendGet(httpurl + CampusApi.Change2Swf +fileGuid + schoolid);
         }
 
 
@@ -248,7 +246,7 @@ namespace SmartCampusAPI
         public static string PostProEditFolder(string newname, string schoolid)
         {
             // Only newname is sent. Its JSON must carry every field the endpoint needs.
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.ProEditFolder, newname);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ProEditFolder, newname);
         }
 
         /// <summary>
@@ -257,10 +255,10 @@ namespace SmartCampusAPI
         /// <param name="newname"></param>
         /// <param name="schoolid"></param>
         /// <returns></returns>
-        public static string PostProAddFolde(string newname, string schoolid)
+        public static string PostProAddFolder(string newname, string schoolid)
         {
             // As with PostProEditFolder, only the JSON in newname is posted.
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.ProAddFolde, newname);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ProAddFolder, newname);
         }
 
 
@@ -272,74 +270,73 @@ namespace SmartCampusAPI
         public static string GetDeleteFolder(string nameid)
         {
             // nameid fills the ids query value as given.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.DeleteFolder + "?ids=" + nameid);
+            return HttpHelper.SendGet(httpurl + CampusApi.DeleteFolder + "?ids=" + nameid);
         }
 
 
         /// <summary>
         /// 当前班级云盘上传文件
         /// </summary>
-        public static string PostPanUploadFiles(string newname, string schoolid,string address)
+        public static string PostPanUploadFiles(string userid, string schoolid,string address)
         {
             // The identifiers travel in the query string, while address is the local path of the
             // file to upload. The returned string is what PostProUploadFiles then confirms.
-            return SmartCampusCommon.HttpHelper.UploadFile(httpurl + CampusApi.PanUploadFiles + "?userid=" + newname + "&schoolid=" + schoolid, address);
+            return HttpHelper.UploadFile(httpurl + CampusApi.PanUploadFiles + "?userid=" + userid + "&schoolid=" + schoolid, address);
 
         }
 
         /// <summary>
         /// 班级云盘文件确认接口
         /// </summary>
-        /// <param name="FileSize"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string PostProUploadFiles(string FileSize)
+        public static string PostProUploadFiles(string data)
         {
-            // This confirms files uploaded through PostPanUploadFiles. The parameter name aside,
-            // it is the whole JSON body.
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.ProUploadFiles, FileSize);
+            // This confirms files uploaded through PostPanUploadFiles. data is the whole JSON body.
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ProUploadFiles, data);
         }
 
         /// <summary>
         /// 班级云盘创建文件夹
         /// </summary>
-        /// <param name="FileSize"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string PostClassAddFolder(string FileSize)
+        public static string PostClassAddFolder(string data)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.ClassAddFolder, FileSize);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ClassAddFolder, data);
         }
 
         /// <summary>
         /// 班级云盘修改文件夹
         /// </summary>
-        /// <param name="FileSize"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string PostClassEditFolder(string FileSize)
+        public static string PostClassEditFolder(string data)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.ClassEditFolder, FileSize);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ClassEditFolder, data);
         }
 
         /// <summary>
         /// 创建班级云盘中上传文件
         /// </summary>
-        public static string PostClassPanUploadFiles(string newname, string classid, string schoolid, string address)
+        public static string PostClassPanUploadFiles(string userid, string classid, string schoolid, string address)
         {
             // Same pattern as PostPanUploadFiles with classid added. For example, ("u1","c2","s3")
             // gives "?userid=u1&classid=c2&schoolid=s3".
-            return SmartCampusCommon.HttpHelper.UploadFile(httpurl + CampusApi.ClassPanUploadFiles + "?userid=" + newname + "&classid=" + classid + "&schoolid=" + schoolid, address);
+            return HttpHelper.UploadFile(httpurl + CampusApi.ClassPanUploadFiles + "?userid=" + userid + "&classid=" + classid + "&schoolid=" + schoolid, address);
 
         }
 
         /// <summary>
         /// 班级云盘文件确认接口
         /// </summary>
-        /// <param name="FileSize"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string PostClassUploadFiles(string FileSize)
+        public static string PostClassUploadFiles(string data)
         {
             // This confirms uploads from PostClassPanUploadFiles, posting to
             // CampusApi.UploadFiles.
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.UploadFiles, FileSize);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.UploadFiles, data);
         }
 
         /// <summary>
@@ -350,7 +347,7 @@ namespace SmartCampusAPI
         public static string GetSearchPersonalYun(string PersonalYun)
         {
             // PersonalYun must be a prebuilt query fragment, since only "?" is inserted.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.Personals + "?" + PersonalYun);
+            return HttpHelper.SendGet(httpurl + CampusApi.Personals + "?" + PersonalYun);
         }
 
         /// <summary>
@@ -361,7 +358,7 @@ namespace SmartCampusAPI
         public static string GetPublicInfo(string PublicYunInfo)
         {
             // PublicYunInfo must be a prebuilt query fragment, since only "?" is inserted.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.PublicInfo + "?" + PublicYunInfo);
+            return HttpHelper.SendGet(httpurl + CampusApi.PublicInfo + "?" + PublicYunInfo);
         }
         /// <summary>
         /// 获得校本资源
@@ -372,7 +369,7 @@ namespace SmartCampusAPI
         {
             // This overload takes a prebuilt query. The int overload below builds one with search
             // fixed at 0.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.SchoolCloudPan + "?" + SchoolCloud);
+            return HttpHelper.SendGet(httpurl + CampusApi.SchoolCloudPan + "?" + SchoolCloud);
         }
         /// <summary>
         /// 获得列表
@@ -384,7 +381,7 @@ namespace SmartCampusAPI
         {
             // Example: (5, "abc") requests
             // "/api/CloudPan/SchoolCloudPan?folderId=5&search=0&schoolid=abc".
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.SchoolCloudPan + "?folderId=" + folderid + "&search=0" + "&schoolid=" + schoolid);
+            return HttpHelper.SendGet(httpurl + CampusApi.SchoolCloudPan + "?folderId=" + folderid + "&search=0" + "&schoolid=" + schoolid);
         }
 
         /// <summary>
@@ -394,7 +391,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string GetSchoolYunPanNew(string schoolid)
         {
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.GetSchoolYunPanNew + "?schoolid=" + schoolid);
+            return HttpHelper.SendGet(httpurl + CampusApi.GetSchoolYunPanNew + "?schoolid=" + schoolid);
         }
 
         /// <summary>
@@ -404,7 +401,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostAddSchoolFolder(string newschoolfile)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.AddSchoolFolder, newschoolfile);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.AddSchoolFolder, newschoolfile);
         }
 
 
@@ -414,7 +411,7 @@ namespace SmartCampusAPI
         public static string GetSchoolPanUploadFiles(string userid, string schoolid, string address)
         {
             // Upload step for school files. The result is confirmed through PostSchoolUploadFiles.
-            return SmartCampusCommon.HttpHelper.UploadFile(httpurl + CampusApi.SchoolPanUploadFiles + "?userid=" + userid + "&schoolid=" + schoolid, address);
+            return HttpHelper.UploadFile(httpurl + CampusApi.SchoolPanUploadFiles + "?userid=" + userid + "&schoolid=" + schoolid, address);
 
         }
 
@@ -422,11 +419,11 @@ namespace SmartCampusAPI
         /// <summary>
         /// 校本云盘文件确认接口
         /// </summary>
-        /// <param name="folderid"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string PostSchoolUploadFiles(string folderid)
+        public static string PostSchoolUploadFiles(string data)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.SchoolUploadFiles, folderid);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.SchoolUploadFiles, data);
         }
 
 
@@ -440,7 +437,7 @@ namespace SmartCampusAPI
         public static string GetSchoolFileDelete(string fileGuid, string ids)
         {
             // Only ids reaches the request.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.SchoolFileDelete + "?ids=" + ids);
+            return HttpHelper.SendGet(httpurl + CampusApi.SchoolFileDelete + "?ids=" + ids);
         }
 
         /// <summary>
@@ -452,7 +449,7 @@ namespace SmartCampusAPI
         public static string GetDeleteSchoolFolder(string fileGuid, string ids)
         {
             // Only ids reaches the request.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.DeleteSchoolFolder + "?ids=" + ids);
+            return HttpHelper.SendGet(httpurl + CampusApi.DeleteSchoolFolder + "?ids=" + ids);
         }
 
         /// <summary>
@@ -462,7 +459,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostEditSchoolFolder(string editfolder)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.EditSchoolFolder, editfolder);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.EditSchoolFolder, editfolder);
         }
 
         /// <summary>
@@ -472,7 +469,7 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostJsonMoveOrCopy(string copyormove)
         {
-            return SmartCampusCommon.HttpHelper.SendPostJson(httpurl + CampusApi.MoveOrCopy, copyormove);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.MoveOrCopy, copyormove);
         }
 
         /// <summary>
@@ -484,7 +481,7 @@ namespace SmartCampusAPI
         public static string GetPersonalRecycleBin(string folderid, string search)
         {
             // Both values go into the query as given, in the order folderId then search.
-            return SmartCampusCommon.HttpHelper.SendGet(httpurl + CampusApi.PersonalRecycleBin + "?folderId=" + folderid + "&search=" + search);
+            return HttpHelper.SendGet(httpurl + CampusApi.PersonalRecycleBin + "?folderId=" + folderid + "&search=" + search);
         }
 
         /// <summary>
@@ -560,18 +557,18 @@ namespace SmartCampusAPI
         /// 获得学生的数目
         /// </summary>
         /// <returns></returns>
-        public static string PostJsonStudentList(string stat)
+        public static string PostJsonStudentList(string data)
         {
-            return HttpHelper.SendPostJson(httpurl + CampusApi.ClassRoomMembers, stat);
+            return HttpHelper.SendPostJson(httpurl + CampusApi.ClassRoomMembers, data);
         }
 
         /// <summary>
         /// 获得家长数量
         /// </summary>
         /// <returns></returns>
-        public static string GetParentList(string stat)
+        public static string GetParentList(string classid)
         {
-            return HttpHelper.SendGet(httpurl + CampusApi.ClassParentList + "?ClassId=" + stat);
+            return HttpHelper.SendGet(httpurl + CampusApi.ClassParentList + "?ClassId=" + classid);
         }
         /// <summary>
         /// 获得教师
@@ -579,18 +576,17 @@ namespace SmartCampusAPI
         /// <returns></returns>
         public static string PostTeacherList()
         {
-            // The body is cast to string so that the call resolves to the string overload of
-            // SendPost, and it is sent as null rather than an empty string.
-            return HttpHelper.SendPost(httpurl + CampusApi.ShoolGroupClass, (string)null);
+            // The body is sent as null rather than an empty string.
+            return HttpHelper.SendPost(httpurl + CampusApi.ShoolGroupClass, null);
         }
         /// <summary>
         /// 获得这个班级的教师
         /// </summary>
-        /// <param name="sta"></param>
+        /// <param name="groupid"></param>
         /// <returns></returns>
-        public static string GetTeacher(string sta)
+        public static string GetTeacher(string groupid)
         {
-            return HttpHelper.SendGet(httpurl + CampusApi.GroupTeacherLis + "?GroupId=" + sta);
+            return HttpHelper.SendGet(httpurl + CampusApi.GroupTeacherList + "?GroupId=" + groupid);
         }
         /// <summary>
         /// 获取最新私信

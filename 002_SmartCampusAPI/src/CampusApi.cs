@@ -94,10 +94,7 @@ namespace SmartCampusAPI
         /// </summary>
         public static string Change2Swf = "/api/CloudPan/Change2Swf";
         public static string ProEditFolder = "/api/CloudPan/ProEditFolder";
-        /// <summary>
-        /// The field name lacks a trailing "r", but the path itself ends in "ProAddFolder".
-        /// </summary>
-        public static string ProAddFolde = "/api/CloudPan/ProAddFolder";
+        public static string ProAddFolder = "/api/CloudPan/ProAddFolder";
         public static string PanUploadFiles = "/api/CloudPan/PanUploadFiles";
         public static string ProUploadFiles = "/api/CloudPan/ProUploadFiles";
         /// <summary>
@@ -179,10 +176,7 @@ namespace SmartCampusAPI
         /// </summary>
         public static string ShoolGroupClass = "/api/School/ShoolGroupClass";
 
-        /// <summary>
-        /// The field name drops the final "t", but the path ends in "GroupTeacherList".
-        /// </summary>
-        public static string GroupTeacherLis = "/api/School/GroupTeacherList";
+        public static string GroupTeacherList = "/api/School/GroupTeacherList";
 
 
         #endregion

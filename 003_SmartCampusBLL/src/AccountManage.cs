@@ -218,7 +218,7 @@ namespace SmartCampusBLL
         //新建文件夹
         public static string GetAddFolder(string newname,string schoolid)
         {
-            string add = Account.PostProAddFolde(newname, schoolid);
+            string add = Account.PostProAddFolder(newname, schoolid);
             return add;
         }
         //删除文件
