@@ -523,7 +523,7 @@ namespace SmartCampus
                     Dictionary<string, string> request = new Dictionary<string, string>();
                     request.Add("classId", tgl.data[i].group_id.ToString());
                     request.Add("showStudent", "true");
-                    StudentList studenlist = AccountManage.GetStudentL(PackReflectionEntity.DictionaryJson(request));
+                    StudentList studenlist = AccountManage.GetStudentList(PackReflectionEntity.DictionaryJson(request));
                     if (studenlist.status != 1 && studenlist.message.ToString() == NoPermissionMessage)
                     {
                         UserLogin.expersion = null;
@@ -1808,7 +1808,7 @@ namespace SmartCampus
                     Dictionary<string, string> request = new Dictionary<string, string>();
                     request.Add("classId", crl.data[i].classId.ToString());
                     request.Add("showStudent", "true");
-                    StudentList students = AccountManage.GetStudentL(PackReflectionEntity.DictionaryJson(request));
+                    StudentList students = AccountManage.GetStudentList(PackReflectionEntity.DictionaryJson(request));
                     if (students.status != 1 && students.message.ToString() == NoPermissionMessage)
                     {
                         UserLogin.expersion = null;

@@ -59,7 +59,7 @@ namespace SmartCampusBLL
                 // A JSON object with none of the expected keys counts as a failed login.
                 return "登录失败";
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On a parse failure or any other exception, the raw response text is returned
                 // instead of a fixed message. If the call itself threw, this is an empty string.
@@ -69,9 +69,8 @@ namespace SmartCampusBLL
         //发送短信
         public static string LoginCode(string userpwd)
         {
-            string ss = ""; 
             // No request is sent. The method always returns an empty string.
-            return ss; 
+            return "";
         }
         
         //获取用户信息
@@ -112,7 +111,7 @@ namespace SmartCampusBLL
         {
              // The return value of the download is discarded, so callers of this method cannot
              // learn whether the download worked.
-             string down=Account.GetDownloadImage(url, names, adres);
+             Account.GetDownloadImage(url, names, adres);
         }
         //完善、修改个人信息
         public static string ChangeInfo(string useridInfo)
@@ -131,15 +130,9 @@ namespace SmartCampusBLL
             return returnInfo.status.ToString();
         }
         //验证修改密码、找回密码验证码
-        public static string ChangePhoneCaptcha(string captcha)
+        public static string ChangePhoneCaptcha(string mobile)
         {
-            // Send is never used; the result comes only from the API response.
-            string  Send = @"{
-  ""status"": 1,
-  ""message"": """",
-  ""data"": """"
-}";
-            string ss = Account.GetPhoneCaptcha(captcha);//GetPhoneCaptcha
+            string ss = Account.GetPhoneCaptcha(mobile);
             ReturnState returnInfo = PackReflectionEntity.Deserialize<ReturnState>(ss);
             return returnInfo.status.ToString();
 
@@ -175,12 +168,11 @@ namespace SmartCampusBLL
         /// <summary>
         /// 上传头像
         /// </summary>
-        /// <param name="pwd">UserID=用户ID&AccessToken=访问令牌</param>
+        /// <param name="face"></param>
         /// <returns></returns>
-        public static string UploadFace(string pwd)
+        public static string UploadFace(string face)
         {
-            string ss = Account.PostUploadFace(pwd);
-            return ss;
+            return Account.PostUploadFace(face);
         }
         /// <summary>
         /// 下载头像
@@ -191,16 +183,14 @@ namespace SmartCampusBLL
         /// <returns></returns>
         public static string DownloadFile(string url, string name, string address)
         {
-            string ss = Account.DownloadFile(url, name, address);
-            return ss;
+            return Account.DownloadFile(url, name, address);
         }
         //删除项目
         public static string ProDelete(string data)
         {
-            string ss = "";
             // Returns the raw response text with no parsing; an empty string is possible if the
             // API returns one.
-            return ss = Account.GetProDelete(data);
+            return Account.GetProDelete(data);
         }
         #region 个人网盘
         //获取个人网盘文件信息
@@ -218,20 +208,17 @@ namespace SmartCampusBLL
         //新建文件夹
         public static string GetAddFolder(string newname,string schoolid)
         {
-            string add = Account.PostProAddFolder(newname, schoolid);
-            return add;
+            return Account.PostProAddFolder(newname, schoolid);
         }
         //删除文件
         public static string ProDeleteFolder(string nameid)
         {
-            string del = Account.GetDeleteFolder(nameid);
-            return del;
+            return Account.GetDeleteFolder(nameid);
         }
         //文件移动复制到文件夹内             
-        public static string FileMoveTo(string strnum)
+        public static string FileMoveTo(string data)
         {
-            string to = Account.PostFileMoveTo(strnum);
-            return to;
+            return Account.PostFileMoveTo(data);
         }
         /// <summary>
         /// 删除个人文件
@@ -240,42 +227,35 @@ namespace SmartCampusBLL
         /// <returns></returns>
         public static string DeleteFile(string fileguid)
         {
-            string file = Account.PostDeleteFile(fileguid);
-            return file;
+            return Account.PostDeleteFile(fileguid);
         }
         //文件重命名
         public static string PostFileTo(string fileguid)
         {
-            string file = Account.PostPostFileTo(fileguid);
-            return file;
+            return Account.PostPostFileTo(fileguid);
         }
 
         //班级文件夹添加
-        public static string ClassAddFolder(string fileguid)
+        public static string ClassAddFolder(string data)
         {
-            string file = Account.PostClassAddFolder(fileguid);
-            return file;
+            return Account.PostClassAddFolder(data);
         }
         //班级文件夹编辑
-        public static string ClassEditFolder(string fileguid)
+        public static string ClassEditFolder(string data)
         {
-            string file = Account.PostClassEditFolder(fileguid);
-            return file;
+            return Account.PostClassEditFolder(data);
         }
         //班级云盘文件上传
-        public static UploadBackInfo ClassPanUploadFiles(string newname, string classid, string schoolid, string address)
+        public static UploadBackInfo ClassPanUploadFiles(string userid, string classid, string schoolid, string address)
         {
             // The upload response is deserialised straight into UploadBackInfo, and any parse
             // exception reaches the caller.
-            UploadBackInfo file = PackReflectionEntity.Deserialize<UploadBackInfo>(Account.PostClassPanUploadFiles(newname, classid, schoolid, address));
-            return file;
+            return PackReflectionEntity.Deserialize<UploadBackInfo>(Account.PostClassPanUploadFiles(userid, classid, schoolid, address));
         }
         //班级云盘保存文件
         public static string ClassUploadFiles(string fileguid)
         {
-            string file = Account.PostClassUploadFiles(fileguid);
-            
-            return file;
+            return Account.PostClassUploadFiles(fileguid);
         }
         /// <summary>
         /// 个人网盘文件上传
@@ -286,8 +266,7 @@ namespace SmartCampusBLL
         /// <returns></returns>
         public static UploadBackInfo PostPanUploadFiles(string userid,string schoolid,string address)
         {
-            UploadBackInfo file = PackReflectionEntity.Deserialize<UploadBackInfo>(Account.PostPanUploadFiles(userid,schoolid,address));
-            return file;
+            return PackReflectionEntity.Deserialize<UploadBackInfo>(Account.PostPanUploadFiles(userid,schoolid,address));
         }
         /// <summary>
         /// 上传文件到对应目录中
@@ -296,8 +275,7 @@ namespace SmartCampusBLL
         /// <returns></returns>
         public static string PostProUploadFiles(string datainfo)
         {
-            string file = Account.PostProUploadFiles(datainfo);
-            return file;
+            return Account.PostProUploadFiles(datainfo);
         }
 
         /// <summary>
@@ -310,19 +288,8 @@ namespace SmartCampusBLL
         {
 
           
-            try
-            {
-                string search_lst = Account.GetSearchPersonalYun(datainfo);//获取搜索列表   
-                SearchPersonalCloud perlst = PackReflectionEntity.Deserialize<SearchPersonalCloud>(search_lst);
-                return perlst;
-            }
-            catch (Exception)
-            {
-
-                // The exception is rethrown unchanged, so callers see the same failures they would
-                // without this try block.
-                throw;
-            }
+            string search_lst = Account.GetSearchPersonalYun(datainfo);//获取搜索列表
+            return PackReflectionEntity.Deserialize<SearchPersonalCloud>(search_lst);
           
            
            
@@ -335,8 +302,7 @@ namespace SmartCampusBLL
         public static SearchPublicYun GetPublicYun(string datainfo)
         {
             string search_lst = Account.GetPublicInfo(datainfo);
-            SearchPublicYun perlst = PackReflectionEntity.Deserialize<SearchPublicYun>(search_lst);
-            return perlst;
+            return PackReflectionEntity.Deserialize<SearchPublicYun>(search_lst);
         }
 
         /// <summary>
@@ -349,8 +315,7 @@ namespace SmartCampusBLL
         public static SearchPersonalCloud GetSchoolCloud(string datainfo)
         {
             string schoolfolder = Account.GetSchoolCloudPan(datainfo);
-            SearchPersonalCloud schoolcloud = PackReflectionEntity.Deserialize<SearchPersonalCloud>(schoolfolder);
-            return schoolcloud;
+            return PackReflectionEntity.Deserialize<SearchPersonalCloud>(schoolfolder);
         }
 
         #endregion
@@ -370,28 +335,24 @@ namespace SmartCampusBLL
             public static NewYunPan GetSchoolYunNew(string schoolid)
             {
                 string post = Account.GetSchoolYunPanNew(schoolid);
-                NewYunPan newyun = PackReflectionEntity.Deserialize<NewYunPan> (post);
-                return newyun;
+                return PackReflectionEntity.Deserialize<NewYunPan> (post);
                 
             }
             //新建和编辑文件夹
             public static string AddSchoolFolder(string newschoolfile)
             {
-                string folder = Account.PostAddSchoolFolder(newschoolfile);
-                return folder;
+                return Account.PostAddSchoolFolder(newschoolfile);
             }
             //学校云盘文件上传
             public static UploadBackInfo SchoolPanUploadFiles(string userid, string schoolid, string address)
             {
-                UploadBackInfo file = PackReflectionEntity.Deserialize<UploadBackInfo>(Account.GetSchoolPanUploadFiles(userid, schoolid, address));
-                return file;
+                return PackReflectionEntity.Deserialize<UploadBackInfo>(Account.GetSchoolPanUploadFiles(userid, schoolid, address));
             }
 
             //学校上传文件保存接口           
-            public static string SchoolUploadFiles(string folderid)
+            public static string SchoolUploadFiles(string data)
             {
-                string file=Account.PostSchoolUploadFiles(folderid);
-                return file;
+                return Account.PostSchoolUploadFiles(data);
             }
          
             /// <summary>
@@ -410,32 +371,27 @@ namespace SmartCampusBLL
             //删除学校文件夹          
             public static string DeleteSchoolFolder(string fileguid,string ids)
             {
-                string file = Account.GetDeleteSchoolFolder(fileguid, ids);
-                return file;
+                return Account.GetDeleteSchoolFolder(fileguid, ids);
             }
             //学校文件夹编辑
             public static string SchoolEditSchoolFolder(string editfolder)
             {
-                string file = Account.PostEditSchoolFolder(editfolder);
-                return file;
+                return Account.PostEditSchoolFolder(editfolder);
             }   
             //移动文件/文件夹
             public static string PostJsonMoveOrCopy(string datainfo)
             {
-                string file = Account.PostJsonMoveOrCopy(datainfo);
-                return file;
+                return Account.PostJsonMoveOrCopy(datainfo);
             }
             //回收站列表(搜索、fid)
             public static string PersonalRecycleBin(string folderid,string search)
             {
-                string file = Account.GetPersonalRecycleBin(folderid,search);
-                return file;
+                return Account.GetPersonalRecycleBin(folderid,search);
             }
             //清空回收站
             public static string EmptyRecycleBin()
             {
-                string file = Account.GetEmptyRecycleBin();
-                return file;
+                return Account.GetEmptyRecycleBin();
             }
 
             #endregion
@@ -450,8 +406,7 @@ namespace SmartCampusBLL
                 try
                 {
                     string groupsNumList = Account.GetDefinedGroup(usertype, schoolid);
-                    DefinedGroup definedGroupNum = PackReflectionEntity.Deserialize<DefinedGroup>(groupsNumList);
-                    return definedGroupNum;
+                    return PackReflectionEntity.Deserialize<DefinedGroup>(groupsNumList);
                 }
                 catch (Exception)
                 {
@@ -466,8 +421,7 @@ namespace SmartCampusBLL
                 try
                 {
                     string numList = Account.GetDefinedGroupNum(groupid);
-                    DefinedGroupNum number = PackReflectionEntity.Deserialize<DefinedGroupNum>(numList);
-                    return number;
+                    return PackReflectionEntity.Deserialize<DefinedGroupNum>(numList);
                 }
                 catch (Exception)
                 {
@@ -481,8 +435,7 @@ namespace SmartCampusBLL
                 try
                 {
                     string dataList = Account.GetWalkingStudyLst(schoolid);
-                  GoClassTeach goList = PackReflectionEntity.Deserialize<GoClassTeach>(dataList);
-                    return goList;
+                  return PackReflectionEntity.Deserialize<GoClassTeach>(dataList);
                 }
                 catch (Exception)
                 {
@@ -496,8 +449,7 @@ namespace SmartCampusBLL
                 try
                 {
                     string dataList = Account.PostWalkingStudyLst(data);
-                    GoClassStudent goList = PackReflectionEntity.Deserialize<GoClassStudent>(dataList);
-                    return goList;
+                    return PackReflectionEntity.Deserialize<GoClassStudent>(dataList);
                 }
                 catch (Exception)
                 {
@@ -509,8 +461,7 @@ namespace SmartCampusBLL
             //学生详情接口
             public static string GetAStudent(string stuid)
             {
-                string stuInfo = Account.GetAStudent(stuid);
-                return stuInfo;
+                return Account.GetAStudent(stuid);
             }
             #endregion 
 
@@ -524,16 +475,16 @@ namespace SmartCampusBLL
             }
 
             //获取行政班下所有学生的列表
-            public static StudentList GetStudentL(string stat)
+            public static StudentList GetStudentList(string data)
             {
-                string studentList= Account.PostJsonStudentList(stat);
+                string studentList= Account.PostJsonStudentList(data);
                 return PackReflectionEntity.Deserialize<StudentList>(studentList);
             }
 
             //获取行政班下所有学生家长列表
-            public static ParentList GetParentList(string stat)
+            public static ParentList GetParentList(string classid)
             {
-                string parentList = Account.GetParentList(stat);
+                string parentList = Account.GetParentList(classid);
                 return PackReflectionEntity.Deserialize<ParentList>(parentList);
             }
 
@@ -567,8 +518,7 @@ namespace SmartCampusBLL
             {
                 
                         string centerlist = Account.PostUserMenuList(schoolid, logintype);//用户菜单列表
-                        AppCenter appCenter = PackReflectionEntity.Deserialize<AppCenter>(centerlist);                                                             
-                        return appCenter;
+                        return PackReflectionEntity.Deserialize<AppCenter>(centerlist);
             }
              
 
@@ -576,24 +526,21 @@ namespace SmartCampusBLL
             public static TaskModel GetListPageTask(string task)
             {
                         string model = Account.PostGetListPageTask(task);//获取表单模板
-                        TaskModel allmodel = PackReflectionEntity.Deserialize<TaskModel>(model);
-                        return allmodel;
+                        return PackReflectionEntity.Deserialize<TaskModel>(model);
             }
              
             //根据学校和功能获取表单
             public static GetModel GetListPageTask(string id, string schoolid)
             {                
                         string model = Account.GetModel(id, schoolid);//获取表单模板
-                        GetModel allmodel = PackReflectionEntity.Deserialize<GetModel>(model);
-                        return allmodel;
+                        return PackReflectionEntity.Deserialize<GetModel>(model);
              }
 
             //模块表单详情
             public static FormInfo GetSettingShow(string id,string formmanage)
             {               
                         string setting = Account.SettingShow(id, formmanage);//模块表单详情
-                        FormInfo getModel = PackReflectionEntity.Deserialize<FormInfo>(setting);
-                        return getModel;
+                        return PackReflectionEntity.Deserialize<FormInfo>(setting);
              }
 
             //通知公告同意
@@ -628,16 +575,14 @@ namespace SmartCampusBLL
   ""ExamId"": " + id + @" 
 }";
                 string read = Account.GetExamine(post);
-                ExamineModel examine = PackReflectionEntity.Deserialize<ExamineModel>(read);
-                return examine;
+                return PackReflectionEntity.Deserialize<ExamineModel>(read);
             }
             //app版本信息
             public static AppVersion AppVersion()
             {
                 
                 string read = Account.AppVersion();//app版本信息
-                AppVersion app = PackReflectionEntity.Deserialize<AppVersion>(read);
-                return app;
+                return PackReflectionEntity.Deserialize<AppVersion>(read);
             }
     }
 

@@ -102,9 +102,9 @@ namespace SmartCampus.Tests
         public void ClassMembersAndParentsOfOwnClassOnly()
         {
             LogIn();
-            StudentList members = AccountManage.GetStudentL(PackReflectionEntity.DictionaryJson(new Dictionary<string, string> { { "classId", "1" }, { "showStudent", "true" } }));
+            StudentList members = AccountManage.GetStudentList(PackReflectionEntity.DictionaryJson(new Dictionary<string, string> { { "classId", "1" }, { "showStudent", "true" } }));
             Assert.Equal(new[] { "张小明", "赵小红" }, members.data.Where(s => s.type == 2).Select(s => s.name));
-            Assert.Equal("没有权限获取该班级信息", AccountManage.GetStudentL("{\"classId\":\"2\",\"showStudent\":\"true\"}").message.ToString());
+            Assert.Equal("没有权限获取该班级信息", AccountManage.GetStudentList("{\"classId\":\"2\",\"showStudent\":\"true\"}").message.ToString());
             ParentList parents = AccountManage.GetParentList(App_CurrentClass());
             Assert.Equal(new[] { "张爸爸", "赵妈妈" }, parents.data.Select(p => p.name));
         }
