@@ -31,7 +31,7 @@ namespace SmartCampusModel
         /// <summary>
         /// 班级初始化
         /// </summary>
-        public classlist(int classid, string classname, string classsplice, string classlogo, int userflag, int schoolid, int gradeid, string gradename, int state1, string headteacher)
+        public classlist(int classid, string classname, string classsplice, string classlogo, int userflag, int schoolid, int gradeid, string gradename, int state, string headteacher)
         {
             classId = classid;
             className = classname;
@@ -41,8 +41,7 @@ namespace SmartCampusModel
             schoolId = schoolid;
             gradeId = gradeid;
             gradeName = gradename;
-            // The parameter is state1, and it is assigned to state.
-            state = state1;
+            this.state = state;
             headTeacher = headteacher;
         }
         public int classId { get; set; }

@@ -16,16 +16,16 @@ namespace SmartCampusModel
         /// This constructor stores the given list as is, so a null data argument leaves teacherExt
         /// null; pinyin is not set here and stays null.
         /// </summary>
-        public DatumList(string face1, string userid, int schoolid, string schoolname, int classid, int teacherid, string name1, int usertype, 
+        public DatumList(string face, string userid, int schoolid, string schoolname, int classid, int teacherid, string name, int usertype, 
             string subjectname, string teachermobile, string virtualnum, int logincount, string rolename, string orderid, System.Collections.Generic.List<Teacherext> data)
         {
-            this.face = face1;
+            this.face = face;
             this.user_id = userid;
             this.school_id = schoolid;
             this.school_name = schoolname;
             this.class_id = classid;
             this.teacher_id = teacherid;
-            this.name = name1;
+            this.name = name;
             this.userType = usertype;
             this.subject_name = subjectname;
             this.teacher_mobile = teachermobile;

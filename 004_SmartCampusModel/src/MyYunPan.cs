@@ -73,9 +73,9 @@ namespace SmartCampusModel
         /// Positional constructor; argument order differs from the folder one (ownnerclass before
         /// ownnertype), so check order when calling.
         /// </summary>
-        public Filelist(string guid1, string filename, string filesize, int filetype, int folderid, string fileurl, DateTime createtime, string ownnerid, int ownnerclass, int ownnertype)
+        public Filelist(string guid, string filename, string filesize, int filetype, int folderid, string fileurl, DateTime createtime, string ownnerid, int ownnerclass, int ownnertype)
         {
-            guid = guid1;
+            this.guid = guid;
             fileName = filename;
             fileSize = filesize;
             fileType = filetype;
@@ -109,10 +109,10 @@ namespace SmartCampusModel
         /// Note that here ownnertype comes before ownnerclass, the reverse of the Filelist
         /// constructor.
         /// </summary>
-        public Folderlist(int id1, int pid1, string foldername, string ownnerid, int ownnertype, int ownnerclass, DateTime createtime)
+        public Folderlist(int id, int pid, string foldername, string ownnerid, int ownnertype, int ownnerclass, DateTime createtime)
         {
-            id = id1;
-            pid = pid1;
+            this.id = id;
+            this.pid = pid;
             folderName = foldername;
             ownnerID = ownnerid;
             ownnerType = ownnertype;

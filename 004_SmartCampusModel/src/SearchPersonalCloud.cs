@@ -40,7 +40,7 @@ namespace SmartCampusModel
         /// <summary>
         /// Breadcrumb of folder ids and names for the current location.
         /// </summary>
-        public List<folderNa> folderNav { get; set; }
+        public List<FolderNav> folderNav { get; set; }
     }
 
     public class CloudFile
@@ -158,7 +158,7 @@ namespace SmartCampusModel
         public int days { get; set; }
     }
 
-    public class folderNa
+    public class FolderNav
     {
         public int id { get; set; }
         public string folderName { get; set; }
