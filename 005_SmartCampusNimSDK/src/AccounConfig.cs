@@ -37,13 +37,13 @@ namespace SmartCampusNimSDK
                 if (config == null)
                     return null;
 
-                if ( config.Name != null && config.Name.ToString() != "")
+                if ( config.Name != null && config.Name != "")
                 {
-                    config.Name = DESDecrypt(config.Name.ToString(), DESKey, DESIV);
+                    config.Name = DESDecrypt(config.Name, DESKey, DESIV);
                 }
-                if ( config.Password != null && config.Password.ToString() != "")
+                if ( config.Password != null && config.Password != "")
                 {
-                    config.Password = DESDecrypt(config.Password.ToString(), DESKey, DESIV);
+                    config.Password = DESDecrypt(config.Password, DESKey, DESIV);
                 }
                 return config;
             }
@@ -56,7 +56,7 @@ namespace SmartCampusNimSDK
 
             try
             {
-                string SubKey = @"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";//根据Key读取Value 
+                string SubKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";//根据Key读取Value 
                 R_local = Registry.CurrentUser.OpenSubKey(SubKey, true);//自启动项的路径 
                 if (R_local == null)
                 {
@@ -88,9 +88,9 @@ namespace SmartCampusNimSDK
             try
             {
                 string fileFullPath = Path.Combine(Environment.CurrentDirectory, SettingFilePath);
-                if (fileFullPath.ToString() == "C:\\Windows\\system32\\accinfo.data")
+                if (fileFullPath == "C:\\Windows\\system32\\accinfo.data")
                 {
-                    fileFullPath = AccounConfig.GetSelfStarting();
+                    fileFullPath = GetSelfStarting();
                     fileFullPath = fileFullPath != null && fileFullPath.Contains("\\") ? fileFullPath.Substring(0, fileFullPath.LastIndexOf("\\")) + "\\accinfo.data" : Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, SettingFilePath);
                 }
                 if (!File.Exists(fileFullPath))
@@ -185,7 +185,6 @@ namespace SmartCampusNimSDK
             byte[] byKey = Encoding.ASCII.GetBytes(key);
             byte[] byIV = Encoding.ASCII.GetBytes(iv);
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
-            int i = cryptoProvider.KeySize;
             MemoryStream ms = new MemoryStream();
             CryptoStream cst = new CryptoStream(ms, cryptoProvider.CreateEncryptor(byKey, byIV), CryptoStreamMode.Write);
             StreamWriter sw = new StreamWriter(cst);

@@ -70,8 +70,7 @@ namespace SmartCampusNimSDK
                 SmartCampusTool.WriteLog.WriteError("连接设置为空");
                 return null;
             }
-            SmartCampusModel.Config info = PackReflectionEntity.Deserialize<SmartCampusModel.Config>(root.ToString());
-            return info;
+            return PackReflectionEntity.Deserialize<SmartCampusModel.Config>(root.ToString());
         }
 
         /// <summary>
