@@ -375,7 +375,6 @@ namespace SmartCampus
         public static void Talking_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             bool isc = false;
-            TreeViewItem item = sender as TreeViewItem;
             if (e.ClickCount == 2)
             {
                 TreeViewItem tvi = sender as TreeViewItem;

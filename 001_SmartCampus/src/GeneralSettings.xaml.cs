@@ -21,13 +21,13 @@ namespace SmartCampus
     {
 
         private string type = "";
-        private DispatcherTimer timer_Notify1 = new DispatcherTimer();
+        private DispatcherTimer timer_Success = new DispatcherTimer();
         public GeneralSettings(string settype)
         {
             InitializeComponent();
             // The success notice hides itself 2 seconds after the timer starts.
-            timer_Notify1.Interval = new TimeSpan(0, 0, 0, 2);
-            timer_Notify1.Tick += new EventHandler(tsTimer_Tick);
+            timer_Success.Interval = new TimeSpan(0, 0, 0, 2);
+            timer_Success.Tick += new EventHandler(tsTimer_Tick);
             type = settype;
             // Only "setnotice" shows the settings form. Any other value shows the feelback panel
             // instead.
@@ -122,7 +122,7 @@ namespace SmartCampus
         private void tsTimer_Tick(object sender, EventArgs e)
         {
             sucess.Visibility = Visibility.Hidden;
-            timer_Notify1.Stop();
+            timer_Success.Stop();
         }
 
         //关闭设置页面
@@ -133,7 +133,7 @@ namespace SmartCampus
             // removed from the wrapper so it can become the owner's content again.
             UIElement bottom = VisualTreeHelper.GetChild(parent, 0) as UIElement;  //得到Grid中的第0项
             parent.Children.Remove(bottom);  //删除阴影
-            Owner.Content = bottom as UIElement;  //将之前的内容赋值给父提示框
+            Owner.Content = bottom;  //将之前的内容赋值给父提示框
         }
 
         private void revisepath_Click(object sender, RoutedEventArgs e)
@@ -183,7 +183,7 @@ namespace SmartCampus
                         // The notice width is about 10 pixels per character plus 20. For "保存成功"
                         // that is 4 × 10 + 20 = 60.
                         sucess.Width = Prompt.Text.Length * 10 + 20;
-                        this.timer_Notify1.Start();
+                        this.timer_Success.Start();
                     }
                     else
                     {

@@ -40,9 +40,9 @@ namespace SmartCampus
         private HwndSource _HwndSource;
         private static string _selfId;
         private NIM.User.UserNameCard _selfNameCard;
-        private BackgroundWorker BarckgroundworkerBtn;
-        private BackgroundWorker BarckgroundworkerStu;
-        private BackgroundWorker BarckgroundworkerPar;
+        private BackgroundWorker BackgroundworkerTeacher;
+        private BackgroundWorker BackgroundworkerStudent;
+        private BackgroundWorker BackgroundworkerParent;
 
         [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
         private static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
@@ -514,7 +514,7 @@ namespace SmartCampus
         {
             for (int i = 0; i < tgl.data.Count; i++)
             {
-                BarckgroundworkerStu.ReportProgress(i);
+                BackgroundworkerStudent.ReportProgress(i);
                 if (tgl.data[i].isClass != 1 || tgl.data[i].school_id.ToString() != UserLogin.schoolid)
                     continue;
 
@@ -557,7 +557,7 @@ namespace SmartCampus
                 {
                     for (int i = 0; i < teachClasses.Count; i++)
                     {
-                        BarckgroundworkerPar.ReportProgress(i);
+                        BackgroundworkerParent.ReportProgress(i);
                         if (teachClasses[i].classId == 0 || teachClasses[i].schoolId.ToString() != UserLogin.schoolid)
                             continue;
                         string classId = teachClasses[i].classId.ToString();
@@ -596,7 +596,7 @@ namespace SmartCampus
             }
         }
 
-        private void AddTeacherlis()
+        private void AddTeacherList()
         {
             try
             {
@@ -615,7 +615,7 @@ namespace SmartCampus
                 }
                 for (int i = 0; i < tgl.data.Count; i++)
                 {
-                    BarckgroundworkerBtn.ReportProgress(i);
+                    BackgroundworkerTeacher.ReportProgress(i);
                     if (tgl.data[i].isClass != 0 || tgl.data[i].school_id.ToString() != UserLogin.schoolid)
                         continue;
 
@@ -742,8 +742,6 @@ namespace SmartCampus
             TreeViewItem item = sender as TreeViewItem;
             if (item.Header is string)
                 return;
-            string friendName = ((CustomControl.FriendList)item.Header).FriendName;
-            string userId = ((CustomControl.FriendList)item.Header).UserId;
             contacts1.Content = new Frame { Content = new ContactsInfo(3, item) };
             e.Handled = true;
         }
@@ -751,8 +749,6 @@ namespace SmartCampus
         public void ParentTalking_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             TreeViewItem item = (TreeViewItem)ParentList.SelectedItem;
-            string friendName = ((CustomControl.FriendList)item.Header).FriendName;
-            string userId = ((CustomControl.FriendList)item.Header).UserId;
             contacts1.Content = new Frame { Content = new ContactsInfo(2, item) };
             e.Handled = true;
         }
@@ -762,8 +758,6 @@ namespace SmartCampus
             TreeViewItem item = (TreeViewItem)TvwTeacherlist.SelectedItem;
             if (item.Header is string)
                 return;
-            string friendName = ((CustomControl.FriendList)item.Header).FriendName;
-            string userId = ((CustomControl.FriendList)item.Header).UserId;
             contacts1.Content = new Frame { Content = new ContactsInfo(1, item) };
             e.Handled = true;
         }
@@ -1929,23 +1923,23 @@ namespace SmartCampus
             Thread diskThread = new Thread(GetYnuPanWork);
             diskThread.Start();
 
-            BarckgroundworkerBtn = new BackgroundWorker();
-            BarckgroundworkerBtn.DoWork += (o, ea) => AddTeacherlis();
-            BarckgroundworkerBtn.WorkerReportsProgress = true;
-            BarckgroundworkerBtn.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
-            BarckgroundworkerBtn.RunWorkerAsync();
+            BackgroundworkerTeacher = new BackgroundWorker();
+            BackgroundworkerTeacher.DoWork += (o, ea) => AddTeacherList();
+            BackgroundworkerTeacher.WorkerReportsProgress = true;
+            BackgroundworkerTeacher.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            BackgroundworkerTeacher.RunWorkerAsync();
 
-            BarckgroundworkerPar = new BackgroundWorker();
-            BarckgroundworkerPar.DoWork += (o, ea) => AddContactParent();
-            BarckgroundworkerPar.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
-            BarckgroundworkerPar.WorkerReportsProgress = true;
-            BarckgroundworkerPar.RunWorkerAsync();
+            BackgroundworkerParent = new BackgroundWorker();
+            BackgroundworkerParent.DoWork += (o, ea) => AddContactParent();
+            BackgroundworkerParent.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            BackgroundworkerParent.WorkerReportsProgress = true;
+            BackgroundworkerParent.RunWorkerAsync();
 
-            BarckgroundworkerStu = new BackgroundWorker();
-            BarckgroundworkerStu.DoWork += (o, ea) => AddContactStu();
-            BarckgroundworkerStu.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
-            BarckgroundworkerStu.WorkerReportsProgress = true;
-            BarckgroundworkerStu.RunWorkerAsync();
+            BackgroundworkerStudent = new BackgroundWorker();
+            BackgroundworkerStudent.DoWork += (o, ea) => AddContactStu();
+            BackgroundworkerStudent.RunWorkerCompleted += bgMeet_RunWorkerCompleteds;
+            BackgroundworkerStudent.WorkerReportsProgress = true;
+            BackgroundworkerStudent.RunWorkerAsync();
 
             BackgroundWorker definedGroupWorker = new BackgroundWorker();
             definedGroupWorker.DoWork += (o, ea) => AddDedfinedGroup();
@@ -2390,7 +2384,7 @@ namespace SmartCampus
             iconFlag = !iconFlag;
         }
 
-        public void Transform1()
+        public void RotateTransferIcon()
         {
             RotateTransform rotate = new RotateTransform();
             trans.RenderTransform = rotate;

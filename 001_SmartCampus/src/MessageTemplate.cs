@@ -628,7 +628,6 @@ namespace SmartCampus
         /// <param name="e"></param>
         private static void headimage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Border bord = sender as Border;
         }
 
         /// <summary>
@@ -915,7 +914,7 @@ namespace SmartCampus
 
             // The local cloud table row mirrors what was posted. The returned count is not
             // checked.
-            int ins = SQLiteConnect.fillCloud(cloud);
+            SQLiteConnect.fillCloud(cloud);
 
         }
 

@@ -884,14 +884,14 @@ namespace SmartCampus
                             }
                             // The first thread starts only while no download of the batch has
                             // finished; later ones are started one by one from DownloadNew's
-                            // completion handler. StartDown1 ignores a thread that has already
+                            // completion handler. StartDownAt ignores a thread that has already
                             // started, so calling this while the first download runs does nothing.
                             if (downloadnum == 0)
                             {
-                                StartDown1(0);
+                                StartDownAt(0);
                             }
                             UserDefinition.MainWindow.trans.Visibility = System.Windows.Visibility.Visible;
-                            UserDefinition.MainWindow.Transform1();
+                            UserDefinition.MainWindow.RotateTransferIcon();
                             isRun = true;
                             break;
                         }
@@ -919,10 +919,10 @@ namespace SmartCampus
                         }
                         if (downloadnum == 0)
                         {
-                            StartDown1(0);
+                            StartDownAt(0);
                         }
                         UserDefinition.MainWindow.trans.Visibility = System.Windows.Visibility.Visible;
-                        UserDefinition.MainWindow.Transform1();
+                        UserDefinition.MainWindow.RotateTransferIcon();
                     }
                 }));
         }
@@ -1876,7 +1876,7 @@ namespace SmartCampus
                 // The path strings above end in "schoolid=", which the school id completes.
                 mywebclient.UploadFileAsync(new System.Uri(UserLogin.schoolUrl + uploadUrl + UserLogin.schoolid), address);
                 UserDefinition.MainWindow.trans.Visibility = System.Windows.Visibility.Visible;
-                UserDefinition.MainWindow.Transform1();
+                UserDefinition.MainWindow.RotateTransferIcon();
 
             }));
             }
@@ -1935,7 +1935,7 @@ namespace SmartCampus
         private List<Thread> list = new List<Thread>();
 
         /// <summary>
-        /// Queues a thread without starting it; StartDown or StartDown1 starts it later.
+        /// Queues a thread without starting it; StartDown or StartDownAt starts it later.
         /// </summary>
         public void AddDown(string DownUrl, string Dir, int Id = 0)
         {
@@ -1978,7 +1978,7 @@ namespace SmartCampus
         /// 单个开始下载
         /// </summary>
         /// <param name="i">下标</param>
-        public void StartDown1(int i)
+        public void StartDownAt(int i)
         {
             try
             {
@@ -2026,7 +2026,7 @@ namespace SmartCampus
                         }));
                         if (downloadnum < list.Count)
                         {
-                            StartDown1(downloadnum);
+                            StartDownAt(downloadnum);
                         }
                         else
                         {
@@ -2065,7 +2065,6 @@ namespace SmartCampus
 
         private static void webclient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            int persentage = e.ProgressPercentage;
         }
         /// <summary>
         /// 下载完成的时候通知主线程 
@@ -2075,8 +2074,6 @@ namespace SmartCampus
         /// <param name="e"></param>
         private void c_DownloadFileCompleted(Object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-            string strText = "123";
-
         }
         public static void Progress(string filename, int x)
         {
@@ -2102,7 +2099,7 @@ namespace SmartCampus
                 System.IO.Stream smFileSave = new FileStream(filename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
-                int osize = smRespStream.Read(by, 0, (int)by.Length);
+                int osize = smRespStream.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
                     totalDownloadedByte = osize + totalDownloadedByte;
@@ -2112,7 +2109,7 @@ namespace SmartCampus
                     {
                         prog.Value = (int)totalDownloadedByte;
                     }
-                    osize = smRespStream.Read(by, 0, (int)by.Length);
+                    osize = smRespStream.Read(by, 0, by.Length);
                     percent = (float)totalDownloadedByte / (float)totalBytes * 100f;
                     label1.Text = "当前补丁下载进度" + percent.ToString() + "%";
                     System.Windows.Forms.Application.DoEvents();

@@ -130,8 +130,7 @@ namespace SmartCampus
                     // level has a slot per folder; num restarts for each top-level folder and grows
                     // through CreateChildNode over its descendants.
                     level[num++] = beginnum;
-                    TreeViewItem rt = new TreeViewItem();
-                    rt = GenerateFolder(1,i);
+                    TreeViewItem rt = GenerateFolder(1,i);
                     personYunPan.Items.Add(rt);
                     CreateChildNode(myyunlist.data.personalPanTab.personPan.folderList[i].id, myyunlist, rt);
                 }
@@ -161,8 +160,7 @@ namespace SmartCampus
                 if (myyunlist.data.personalPanTab.personPan.folderList[i].pid == parentNode)
                 {
                     level[num++] = parentNode;
-                    TreeViewItem rt = new TreeViewItem();
-                    rt = GenerateFolder(1,i);
+                    TreeViewItem rt = GenerateFolder(1,i);
                     lbi2.Items.Add(rt);
                     CreateChildNode(myyunlist.data.personalPanTab.personPan.folderList[i].id, myyunlist, rt);
                 }
@@ -244,8 +242,7 @@ namespace SmartCampus
                 if (schooldisk.data.schoolPanTab.schoolPan.folderList[i].pid == 0)
                 {
                     isfile = "true";
-                    TreeViewItem rt = new TreeViewItem();
-                    rt = GenerateFolder(3,i) ;
+                    TreeViewItem rt = GenerateFolder(3,i);
                     schoolYunPan.Items.Add(rt);
                     CreateSchoolNode(schooldisk.data.schoolPanTab.schoolPan.folderList[i].id, schooldisk, rt);
                 }

@@ -19,9 +19,8 @@ namespace SmartCampus
     {
         private readonly ListView _taskAgentToday = null;
         private readonly ListView _taskHistoryAgency = null;
-        private TaskModel _taskmodel1 = null;
-        private TaskModel _taskmodel2 = null;
-        private TaskModel _taskmodel3 = null;
+        private TaskModel _agentTodayModel = null;
+        private TaskModel _historyAgencyModel = null;
         /// <summary>
         /// Takes the pending list and the history list, hooks their resize handlers and loads both
         /// lists at once. The pending load posts its UI work to the dispatcher, so the history load
@@ -102,62 +101,62 @@ namespace SmartCampus
                     {"schoolId",UserLogin.schoolid}
                 };
                 var json = PackReflectionEntity.DictionaryJson(dictionary);
-                _taskmodel1 = AccountManage.GetListPageTask(json);
+                _agentTodayModel = AccountManage.GetListPageTask(json);
                 // The first request only finds out the record count. When there is more than one
                 // page, a second request asks for page 1 with pageSize set to recordCount, so
                 // every record comes back in one page. With 37 records, pageSize becomes "37".
-                if (_taskmodel1.data.pageCount > 1)
+                if (_agentTodayModel.data.pageCount > 1)
                 {
                     dictionary = new Dictionary<string, string>
                     {
                         {"pageIndex", "1"},
-                        {"pageSize", _taskmodel1.data.recordCount.ToString()},
+                        {"pageSize", _agentTodayModel.data.recordCount.ToString()},
                         {"status", "2"},
                         {"today", DateTime.Now.ToString("s")},
                         {"schoolId",UserLogin.schoolid}
 
                     };
                     json = PackReflectionEntity.DictionaryJson(dictionary);
-                    _taskmodel1 = AccountManage.GetListPageTask(json);
+                    _agentTodayModel = AccountManage.GetListPageTask(json);
                 }                 
-                UserDefinition.AgentToday = _taskmodel1;
+                UserDefinition.AgentToday = _agentTodayModel;
                 // The UI update goes to the dispatcher, so this method can be called from a thread
-                // other than the UI thread. _taskmodel1 is read again when the delegate runs, not
+                // other than the UI thread. _agentTodayModel is read again when the delegate runs, not
                 // when it is posted.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart((() =>
                 {
 
                     UserDefinition.MainWindow.NoTodaytask.Visibility = Visibility.Hidden;
-                    if (_taskmodel1.data.recordCount == 0)
+                    if (_agentTodayModel.data.recordCount == 0)
                     {
                         UserDefinition.MainWindow.NoTodaytask.Visibility = Visibility.Visible;
                     }
-                    _taskAgentToday.DataContext = _taskmodel1.data.dataList;
+                    _taskAgentToday.DataContext = _agentTodayModel.data.dataList;
                     //界面更新
-                    UserDefinition.MainWindow.txtAgentToday.Text = _taskmodel1.data.recordCount.ToString();
+                    UserDefinition.MainWindow.txtAgentToday.Text = _agentTodayModel.data.recordCount.ToString();
                     // TodayAgency is -1 before the first load, so the tasks image is not swapped then.
                     // After that, it changes only when the new count is higher than the last one
                     // seen. With a last count of 3 and a new one of 5, the image changes.
                     if (UserDefinition.TodayAgency != -1)
                     {
-                        if (_taskmodel1.data.recordCount > UserDefinition.TodayAgency)
+                        if (_agentTodayModel.data.recordCount > UserDefinition.TodayAgency)
                         {
                             UserDefinition.MainWindow.Tasks.ImageSource = new BitmapImage(new Uri("pack://application:,,,/uiresources/SysImage/tasks.png"));
                         }
                     }
                     // Stored after the comparison, so the next load compares against this count.
-                    UserDefinition.TodayAgency = _taskmodel1.data.recordCount;
-                    if (_taskmodel2 != null)
+                    UserDefinition.TodayAgency = _agentTodayModel.data.recordCount;
+                    if (_historyAgencyModel != null)
                     {
                         // The total shown here is capped at 999. With 800 pending and 300 past,
                         // the text is "999". It is only set once the history model has loaded.
-                        if (_taskmodel1.data.recordCount + _taskmodel2.data.recordCount > 999)
+                        if (_agentTodayModel.data.recordCount + _historyAgencyModel.data.recordCount > 999)
                         {
                             UserDefinition.MainWindow.txtTotalTask.Text = "999";
                         }
                         else
                         {
-                            UserDefinition.MainWindow.txtTotalTask.Text = (_taskmodel1.data.recordCount + _taskmodel2.data.recordCount).ToString();
+                            UserDefinition.MainWindow.txtTotalTask.Text = (_agentTodayModel.data.recordCount + _historyAgencyModel.data.recordCount).ToString();
                         }
                     }
 
@@ -178,9 +177,9 @@ namespace SmartCampus
             {
                 // The old history list is cleared before the new request, so the list bound to the
                 // view empties even if the reload fails.
-                if (_taskmodel2 != null)
+                if (_historyAgencyModel != null)
                 {
-                    if (_taskmodel2.data.dataList != null) _taskmodel2.data.dataList.Clear();
+                    if (_historyAgencyModel.data.dataList != null) _historyAgencyModel.data.dataList.Clear();
                 }
                 var dictionary = new Dictionary<string, string>
                 {
@@ -191,33 +190,33 @@ namespace SmartCampus
                     {"schoolId",UserLogin.schoolid}
                 };
                 var json = PackReflectionEntity.DictionaryJson(dictionary);
-                _taskmodel2 = AccountManage.GetListPageTask(json);
-                if (_taskmodel2.data.pageCount > 1)
+                _historyAgencyModel = AccountManage.GetListPageTask(json);
+                if (_historyAgencyModel.data.pageCount > 1)
                 {
                     dictionary = new Dictionary<string, string>
                     {
                         {"pageIndex", "1"},
-                        {"pageSize", _taskmodel2.data.recordCount.ToString()},
+                        {"pageSize", _historyAgencyModel.data.recordCount.ToString()},
                         {"status", "1"},
                         {"today", DateTime.Now.ToString("s")},
                         {"schoolId",UserLogin.schoolid}
                     };
                     json = PackReflectionEntity.DictionaryJson(dictionary);
-                    _taskmodel2 = AccountManage.GetListPageTask(json);
+                    _historyAgencyModel = AccountManage.GetListPageTask(json);
                 }      
-                UserDefinition.HistoryAgency = _taskmodel2;
+                UserDefinition.HistoryAgency = _historyAgencyModel;
                 // This part has no dispatcher call, so it must run on the UI thread.
                 UserDefinition.MainWindow.NoHistask.Visibility = Visibility.Hidden;
-                if (_taskmodel2.data.recordCount == 0)
+                if (_historyAgencyModel.data.recordCount == 0)
                 {
                     UserDefinition.MainWindow.NoHistask.Visibility = Visibility.Visible;
                 }
-                _taskHistoryAgency.DataContext = _taskmodel2.data.dataList;
-                UserDefinition.MainWindow.txtHistoryAgency.Text = _taskmodel2.data.recordCount.ToString();
-                if (_taskmodel1 != null)
+                _taskHistoryAgency.DataContext = _historyAgencyModel.data.dataList;
+                UserDefinition.MainWindow.txtHistoryAgency.Text = _historyAgencyModel.data.recordCount.ToString();
+                if (_agentTodayModel != null)
                 {
                     // The total is capped at 999, as in the pending-task load.
-                    UserDefinition.MainWindow.txtTotalTask.Text = Math.Min(999, _taskmodel1.data.recordCount + _taskmodel2.data.recordCount).ToString();
+                    UserDefinition.MainWindow.txtTotalTask.Text = Math.Min(999, _agentTodayModel.data.recordCount + _historyAgencyModel.data.recordCount).ToString();
                 }        
             }
             catch (Exception ex)

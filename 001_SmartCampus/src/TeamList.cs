@@ -53,8 +53,6 @@ namespace SmartCampus
         {
             if (e.Data.TeamEvent.NotificationType == NIMNotificationType.kNIMNotificationIdLocalGetTeamList)
             {
-                var accid = e.Data.TeamEvent.TeamId;
-
             }
         }
         /// <summary>

@@ -49,7 +49,6 @@ namespace SmartCampus.OperateRichTextBox
         {
             string SendStr = "";
            
-            FlowDocument fd = _rtb.Document;
 			System.Collections.IEnumerable objCol = LogicalTreeHelper.GetChildren(_rtb.Document);
             string enter = ProtocolFactory.EnterCode;
             foreach (Paragraph pgh in objCol)
@@ -77,7 +76,6 @@ namespace SmartCampus.OperateRichTextBox
                 }
                 SendStr += enter;
             }
-            int i = enter.Length;
             // Every paragraph ends with EnterCode, so the last occurrence is the final terminator.
             // Example, with E for EnterCode: paragraphs "ab" and "cd" give "abEcdE", which is
             // trimmed to "abEcd".
@@ -397,7 +395,6 @@ namespace SmartCampus.OperateRichTextBox
                     }
                     else if (inl is InlineUIContainer)
                     {
-                        Paragraph para = new Paragraph();
                         InlineUIContainer iiuic = inl as InlineUIContainer;
                         if (iiuic.Child is ImageExtendControl)
                         {
@@ -467,8 +464,7 @@ namespace SmartCampus.OperateRichTextBox
             System.Drawing.Bitmap bitmap = OperateImage.OpenFileToBitmap("temp.jpg");
             foreach (ImageExtendControl image in LoadingImgList)
             {
-                ImageExtendControl ctr = image as ImageExtendControl;
-                ctr.Image = bitmap;
+                image.Image = bitmap;
 
             }
             LoadingImgList.Clear();
