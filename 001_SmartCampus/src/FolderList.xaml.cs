@@ -25,7 +25,7 @@ namespace SmartCampus
         private int beginnum = 0;
         private string userType;
         private int[] downsign;
-        private int u = 0;
+        private int downsignCount = 0;
         private int classnum;
         private string foldernum;
         public FolderList()
@@ -159,7 +159,7 @@ namespace SmartCampus
         /// </summary>
         private void addfiletreeview()
         {
-            // downsign gets one slot per folder, and u only grows for folders that are not top
+            // downsign gets one slot per folder, and downsignCount only grows for folders that are not top
             // level, so the index cannot run past the array. The array is filled but never read
             // here.
             downsign = new int[yunfolder.data.personalPanTab.personPan.folderList.Count];
@@ -185,7 +185,7 @@ namespace SmartCampus
                     }
                     else
                     {
-                        downsign[u++] = i;
+                        downsign[downsignCount++] = i;
                     }
                 }
             }
@@ -311,7 +311,7 @@ namespace SmartCampus
                 }
                 else
                 {
-                    downsign[u++] = i;
+                    downsign[downsignCount++] = i;
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace SmartCampus
         private int classnum; 
         private string isfile = "false";
         private int beginnum=0;
-        private int u = 0;
+        private int downsignCount = 0;
         private int num=0;
         private int sign = 1;
         //每一层的文件夹的是所属层的上一级文件的编号
@@ -116,7 +116,7 @@ namespace SmartCampus
         //个人云盘文件夹加载
         private void addperfile() 
         {
-            // downsign gets one slot per folder, and u is only ever incremented. A second call to
+            // downsign gets one slot per folder, and downsignCount is only ever incremented. A second call to
             // this method with a larger folder list can therefore index past the end of the array.
             downsign = new int[myyunlist.data.personalPanTab.personPan.folderList.Count];
             level = new int[myyunlist.data.personalPanTab.personPan.folderList.Count];
@@ -137,7 +137,7 @@ namespace SmartCampus
 
                 else
                 {
-                    downsign[u++] = i;
+                    downsign[downsignCount++] = i;
                 }
             }
 
