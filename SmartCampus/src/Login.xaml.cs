@@ -428,7 +428,7 @@ namespace SmartCampus
             try
             {
                 _accounts = new SmartCampusModel.Config();
-                _accounts.Name = txtUserID.Text.ToString();
+                _accounts.Name = txtUserID.Text;
                 _accounts.Password = txtPWD.Password.ToString();
                 _accounts.SchoolPrivate = SchoolPrivateid;
                 _accounts.index = (chkAutoLogin.IsChecked == true) ? 1 : 0;

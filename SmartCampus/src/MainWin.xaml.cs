@@ -2130,7 +2130,7 @@ namespace SmartCampus
             {
                 List<string> added = new List<string>();
                 friend.Items.Clear();
-                CommonInfo.Search(contactsearch.Text.ToString());
+                CommonInfo.Search(contactsearch.Text);
                 AddContactMatches(tvwSearchSession, added);
             }
         }
@@ -2204,7 +2204,7 @@ namespace SmartCampus
                 friendHeader.Header = "好友";
                 friendHeader.Foreground = new SolidColorBrush(Color.FromRgb(102, 102, 102));
                 TvwSearchRecent.Items.Add(friendHeader);
-                CommonInfo.Search(search.Text.ToString());
+                CommonInfo.Search(search.Text);
                 AddContactMatches(TvwSearchRecent, added);
 
                 TreeViewItem historyHeader = new TreeViewItem();
@@ -2213,7 +2213,7 @@ namespace SmartCampus
                 TvwSearchRecent.Items.Add(historyHeader);
 
                 List<string> chatUsers = new List<string>();
-                DataTable history = SQLiteConnect.GetSeesionByChatMsg(search.Text.ToString());
+                DataTable history = SQLiteConnect.GetSeesionByChatMsg(search.Text);
                 foreach (DataRow row in history.Rows)
                 {
                     string displayName;

@@ -1680,9 +1680,9 @@ namespace SmartCampus
                 {
                     // Example: a FileTran 800 wide gives items 820 wide and headers 800 wide,
                     // offsetting the -20 left margin.
-                    inl.Width = Convert.ToDouble(FileTran.ActualWidth + 20);
+                    inl.Width = FileTran.ActualWidth + 20;
                     CustomControl.TransferFiles tf = inl.Header as CustomControl.TransferFiles;
-                    tf.Width = Convert.ToDouble(FileTran.ActualWidth);
+                    tf.Width = FileTran.ActualWidth;
                 }
             }
         }
@@ -1694,9 +1694,9 @@ namespace SmartCampus
             {
                 foreach (System.Windows.Controls.TreeViewItem inl in FileTranOver.Items)
                 {
-                    inl.Width = Convert.ToDouble(FileTran.ActualWidth + 20);
+                    inl.Width = FileTran.ActualWidth + 20;
                     CustomControl.TransferComplete tf = inl.Header as CustomControl.TransferComplete;
-                    tf.Width = Convert.ToDouble(FileTran.ActualWidth);
+                    tf.Width = FileTran.ActualWidth;
                 }
             }
         }
@@ -1708,9 +1708,9 @@ namespace SmartCampus
             {
                 foreach (System.Windows.Controls.TreeViewItem inl in FileTranUpdate.Items)
                 {
-                    inl.Width = Convert.ToDouble(FileTran.ActualWidth + 20);
+                    inl.Width = FileTran.ActualWidth + 20;
                     CustomControl.TransferFiles tf = inl.Header as CustomControl.TransferFiles;
-                    tf.Width = Convert.ToDouble(FileTran.ActualWidth);
+                    tf.Width = FileTran.ActualWidth;
                 }
             }
         }
@@ -1913,7 +1913,7 @@ namespace SmartCampus
             tvwi.Margin = new Thickness(-20, 0, 0, 0);
             CustomControl.TransferFiles tf = new CustomControl.TransferFiles();
             tf.Height = 50;
-            tf.Width = Convert.ToDouble(FileTran.ActualWidth);
+            tf.Width = FileTran.ActualWidth;
             tf.FileName = conyun.fileName;
             tf.FileSize = conyun.fileSize;
             tf.Tag = conyun.localpath;
