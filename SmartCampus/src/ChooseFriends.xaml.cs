@@ -425,7 +425,7 @@ namespace SmartCampus
                             {
                                 ishas = true;
                                 UserDefinition.MainWindow.chat1.SelectedItem = item;
-                                UserDefinition.CurrentNumbe = (UserDefinition.MainWindow.chat1.SelectedItem as TabItem).Header.ToString();
+                                UserDefinition.CurrentNumber = (UserDefinition.MainWindow.chat1.SelectedItem as TabItem).Header.ToString();
                                 tabitem = item;
                                 break;
                             }

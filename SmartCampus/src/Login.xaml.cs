@@ -46,7 +46,7 @@ namespace SmartCampus
         bool networking = true;
         bool isupdate = false; 
 
-        private void Lgoin_Loaded(object sender, RoutedEventArgs e)
+        private void Login_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {

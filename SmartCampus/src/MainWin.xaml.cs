@@ -700,7 +700,7 @@ namespace SmartCampus
 
             UserDefinition.timer_Notify.Stop();
             UserDefinition.notifyIcon.Icon = UserDefinition.Icon_Login;
-            UserDefinition.CurrentNumbe = userId;
+            UserDefinition.CurrentNumber = userId;
 
             foreach (TabItem tab in chat1.Items)
             {
@@ -1407,11 +1407,11 @@ namespace SmartCampus
                         AppendToOpenChat(content, sid, spnl);
                     }));
                 }
-                else if (content.SessionType == NIM.Session.NIMSessionType.kNIMSessionTypeP2P && content.SenderID != UserDefinition.CurrentNumbe)
+                else if (content.SessionType == NIM.Session.NIMSessionType.kNIMSessionTypeP2P && content.SenderID != UserDefinition.CurrentNumber)
                 {
                     SaveBackgroundMessage(content, false);
                 }
-                else if (content.SessionType == NIM.Session.NIMSessionType.kNIMSessionTypeTeam && content.ReceiverID != UserDefinition.CurrentNumbe)
+                else if (content.SessionType == NIM.Session.NIMSessionType.kNIMSessionTypeTeam && content.ReceiverID != UserDefinition.CurrentNumber)
                 {
                     SaveBackgroundMessage(content, true);
                 }
@@ -2113,18 +2113,18 @@ namespace SmartCampus
 
         private void ImaSearch_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            SearchFreind();
+            SearchFriend();
         }
 
         private void contactsearch_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
-                SearchFreind();
+                SearchFriend();
             }
         }
 
-        private void SearchFreind()
+        private void SearchFriend()
         {
             if (!string.IsNullOrEmpty(contactsearch.Text))
             {

@@ -71,7 +71,7 @@ namespace SmartCampus
         }
 
         //窗体事件
-        private void Lgoin_Loaded(object sender, RoutedEventArgs e)
+        private void Login_Loaded(object sender, RoutedEventArgs e)
         {
         }
 

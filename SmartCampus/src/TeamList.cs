@@ -31,7 +31,7 @@ namespace SmartCampus
         /// <summary>
         ///  群信息
         /// </summary>
-        private Dictionary<string, NIMTeamMemberInfo> _teamMmebers = new Dictionary<string, NIMTeamMemberInfo>();
+        private Dictionary<string, NIMTeamMemberInfo> _teamMembers = new Dictionary<string, NIMTeamMemberInfo>();
         
         /// <summary>
         /// Only this constructor sets the tree view and subscribes to team events; with the
@@ -135,7 +135,7 @@ namespace SmartCampus
                              {
                                  members.Add(membersInfo.AccountId);
 
-                                 _teamMmebers[membersInfo.AccountId] = membersInfo;
+                                 _teamMembers[membersInfo.AccountId] = membersInfo;
                              }
 
                          }

@@ -39,7 +39,7 @@ namespace SmartCampus
         public static bool Logout;
         public static bool MessageNotify;
         public static bool MainWindowState;
-        public static string CurrentNumbe;
+        public static string CurrentNumber;
         public static string AppDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
         #region 设置

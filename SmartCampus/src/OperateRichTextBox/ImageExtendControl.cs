@@ -44,7 +44,7 @@ namespace SmartCampus.OperateRichTextBox
         public static string EmoticonLeft = "/{";
         public static string EmoticonRight = "}";
 
-        public static string GetPictireProtocol(ImageExtendControl img)
+        public static string GetPictureProtocol(ImageExtendControl img)
         {
             return bmpLeft + img.Tag + bmpRight;
         }

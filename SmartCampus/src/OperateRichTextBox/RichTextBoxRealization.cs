@@ -41,7 +41,7 @@ namespace SmartCampus.OperateRichTextBox
 
         /// <summary>
         /// Converts the send box into protocol text. Run text is copied as is, ImageExtendControl
-        /// images go through GetPictireProtocol, and each LineBreak and each paragraph end becomes
+        /// images go through GetPictureProtocol, and each LineBreak and each paragraph end becomes
         /// EnterCode. Other inline types are dropped. Every top-level block must be a Paragraph,
         /// because the foreach cast throws on any other block.
         /// </summary>
@@ -66,7 +66,7 @@ namespace SmartCampus.OperateRichTextBox
                         if (iiuic.Child is ImageExtendControl)
                         {
                             ImageExtendControl imgControl = iiuic.Child as ImageExtendControl;
-                            SendStr += ProtocolFactory.GetPictireProtocol(imgControl);
+                            SendStr += ProtocolFactory.GetPictureProtocol(imgControl);
                         }
                     }
                     else if (inl is LineBreak)
